@@ -19,9 +19,9 @@ public static class Program
     {
         // A worker launch builds the plugin cache and returns before the mutex is claimed, so it
         // never counts as the running instance.
-        switch (LaunchRules.Decide(args, single: true))
+        switch (LaunchRules.Decide(args, firstInstance: true))
         {
-            case LaunchRules.Verdict.WorkerOnly:
+            case LaunchAction.BuildPlayerCache:
                 Playback.VlcEngine.BuildPluginCache();
                 return;
         }

@@ -41,6 +41,6 @@ public static class IptvAccountName
         // keep its own name.
         bool taken = accounts.Any(a => IptvAccountList.Id(a) != selfId &&
                                        a.Name is { } n && Key(n) == key);
-        return (value, taken ? IptvNameProblem.Duplicate : IptvNameProblem.None);
+        return (value, taken ? IptvNameProblem.Taken : IptvNameProblem.None);
     }
 }

@@ -12,7 +12,9 @@ public enum IptvFailure
     Auth,
     Expired,
     Network,
-    Empty
+    Empty,
+    Rejected,
+    TooLarge
 }
 
 /// <summary>

@@ -52,7 +52,7 @@ public sealed record IptvDetails(
 /// <summary>
 /// A failure talking to the provider, with its kind.
 /// </summary>
-public sealed class IptvException(IptvFailure failure, string message) : Exception(message)
+public sealed class IptvException(IptvFailure failure, string? message = null) : Exception(message ?? failure.ToString())
 {
     public IptvFailure Failure => failure;
 }

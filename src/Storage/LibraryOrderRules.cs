@@ -1,7 +1,5 @@
 namespace Renteno.Storage;
 
-/// <summary>One folder on the Library page.</summary>
-public enum LibrarySection { Continue, FavChannels, FavMovies, FavSeries, FavAnime, FavShort, FavPeople }
 
 /// <summary>
 /// The Library page's arrangement, without the store or the UI — the folders

@@ -1,5 +1,7 @@
 using Renteno.Config;
 using Renteno.Iptv;
+using System.Windows;
+using System.Windows.Controls;
 using WpfBorder = System.Windows.Controls.Border;
 using WpfTextBlock = System.Windows.Controls.TextBlock;
 

@@ -135,7 +135,7 @@ public partial class IptvLivePlayerView : UserControl, IPlayerSurface, ILockSurf
         FailedTitle.Text = Localized.Ui.LoadFailed;
         FailedHint.Text = Localized.Ui.TryLater;
 
-        _aspectIndex = PlayerMemory.StartAspect(live: true);
+        _aspectIndex = PlayerMemory.StartAspect(applies: true);
         AspectTitle.Text = Localized.Ui.LabelAspect;
         AutomationProperties.SetName(MenuButton, Localized.Ui.IptvChannels);
         AutomationProperties.SetName(AspectButton, Localized.Ui.LabelAspect);
@@ -920,7 +920,7 @@ public partial class IptvLivePlayerView : UserControl, IPlayerSurface, ILockSurf
         _aspectIndex = option.Index;
         ApplyAspect();
         foreach (var o in _aspectOptions) o.IsSelected = o.Index == _aspectIndex;
-        PlayerMemory.RecordAspect(live: true, _aspectIndex);
+        PlayerMemory.RecordAspect(applies: true, _aspectIndex);
     }
 
     private void OnCloseAspect(object sender, RoutedEventArgs e) => CloseAspect();

@@ -748,7 +748,7 @@ namespace Renteno.Views
             SetChecking(true, IptvFileStrings.Ui.Reading);
             try
             {
-                IptvFilePicked file = await IptvFileReport.ReadAsync(path);
+                IptvFilePicked file = await IptvFileReport.ReadAsync(path, "");
                 if (file.Report is { } read) FileReportHost.Content = IptvFileReport.Build(read, this);
                 if (file.Error is { } stop) ShowFormError(stop);
                 // An account can come back together with an error; whatever the reader returns is

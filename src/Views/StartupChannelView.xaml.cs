@@ -148,7 +148,7 @@ public partial class StartupChannelView : UserControl
     private static IptvSection Arranged(IptvCatalogue catalogue, IptvAccount account)
     {
         return IptvArrangement.Arrange(
-            catalogue.Section(IptvKind.Live), IptvArrangeStore.Tab(account, IptvKind.Live));
+            catalogue.Section(IptvKind.Live), IptvArrangeStore.Tab(account, IptvKind.Live), IptvArrangeStore.LocksOpen);
     }
 
     private void BuildCategories(IptvAccount account, IptvSection section)
