@@ -1,5 +1,7 @@
 using System.Threading;
 using System.Windows;
+using Renteno.Helpers;
+using Renteno.Playback;
 
 namespace Renteno;
 
@@ -17,5 +19,38 @@ public partial class App : Application
     {
         _instance = instance;
         _show = show;
+    }
+
+    protected override void OnStartup(StartupEventArgs e)
+    {
+        base.OnStartup(e);
+        UiWatchdog.Start(Dispatcher);
+        VlcEngine.Warm();
+        QuietRestart.Start(() => MainWindow?.IsVisible == true, ReleaseInstance);
+        // The show event is auto-reset, so the wait re-arms itself for every later launch.
+        if (_show != null)
+            ThreadPool.RegisterWaitForSingleObject(_show, (_, _) => Dispatcher.BeginInvoke(BringToFront),
+                null, Timeout.Infinite, executeOnlyOnce: false);
+    }
+
+    protected override void OnExit(ExitEventArgs e)
+    {
+        ReleaseInstance();
+        base.OnExit(e);
+    }
+
+    /// <summary>Lets the next launch become the running instance.</summary>
+    static void ReleaseInstance()
+    {
+        _instance?.ReleaseMutex();
+        _instance = null;
+    }
+
+    void BringToFront()
+    {
+        if (MainWindow is not { } window) return;
+        window.Show();
+        if (window.WindowState == WindowState.Minimized) window.WindowState = WindowState.Normal;
+        window.Activate();
     }
 }

@@ -85,3 +85,54 @@ public static class IptvAccountUpload
     /// </summary>
     public static bool Stored(int status) => status >= 200 && status < 300;
 }
+
+/// <summary>
+/// Keeps the app's API holding the saved accounts: after every change of the list, the list is
+/// sent through <see cref="IptvAccountUpload"/> unless it is the one the API last stored.
+/// </summary>
+public static class IptvAccountSync
+{
+    const string LogFile = "storage.log";
+    static readonly object Gate = new();
+    static Task _last = Task.CompletedTask;
+
+    /// <summary>
+    /// Starts a push behind the caller. Pushes run one at a time in the order they were asked
+    /// for, so the API ends up with the newest list.
+    /// </summary>
+    public static void Sync()
+    {
+        lock (Gate)
+            _last = _last.ContinueWith(_ => PushAsync(), TaskScheduler.Default).Unwrap();
+    }
+
+    static async Task PushAsync()
+    {
+        var list = Renteno.Storage.IptvStore.List;
+        // The fingerprint is the hash of the list body, so a list the API already holds is not
+        // sent again, after a relaunch too.
+        var fingerprint = Convert.ToHexString(System.Security.Cryptography.SHA256.HashData(
+            list.Count == 0 ? [] : IptvAccountUpload.ListBody(list))).ToLowerInvariant();
+        if (Renteno.Storage.IptvStore.SyncedFingerprint == fingerprint) return;
+        using var http = Renteno.Network.AppApi.Client(20);
+        var result = await IptvAccountUpload.SendAsync(list, async request =>
+        {
+            using var message = new System.Net.Http.HttpRequestMessage(new System.Net.Http.HttpMethod(request.Method),
+                Renteno.Config.AppConfig.AppApiUrl + request.Path);
+            if (request.Body is not null)
+                message.Content = new System.Net.Http.ByteArrayContent(request.Body)
+                { Headers = { ContentType = new("application/json") } };
+            try
+            {
+                using var response = await http.SendAsync(message);
+                return (int)response.StatusCode;
+            }
+            catch (Exception ex) when (ex is System.Net.Http.HttpRequestException or TaskCanceledException or InvalidOperationException)
+            {
+                return 0;
+            }
+        });
+        if (IptvAccountUpload.Stored(result.Status)) Renteno.Storage.IptvStore.SyncedFingerprint = fingerprint;
+        else Renteno.Helpers.FileLog.Append(LogFile, $"IPTV account sync not stored: {result.Status}");
+    }
+}

@@ -11,8 +11,45 @@ namespace Renteno.Iptv;
 /// tvg-logo and group-title, optional #EXTVLCOPT lines carry playback headers.
 /// A line after a pending #EXTINF is its URL. Groups keep playlist order.
 /// Other #EXT* tags, blank lines and comments are ignored.</summary>
-public static class M3uParser
+public static class M3uFile
 {
+	/// <summary>The most bytes a downloaded playlist may have: 64 MiB.</summary>
+	public const int MaxList = 64 << 20;
+
+	/// <summary>The most characters a picked file may hold once decoded: 8 Mi, as its byte limit.</summary>
+	private const int MaxFile = 8 << 20;
+
+	/// <summary>Reads the playlist text, with the report of what was wrong in it.</summary>
+	public static (IptvCatalogue Catalogue, M3uReport Report) Parse(string text) => ParseFile(new StringReader(text));
+
+	/// <summary>Reads a downloaded playlist as its bytes came.</summary>
+	public static (IptvCatalogue Catalogue, M3uReport Report) Parse(ReadOnlySpan<byte> bytes) => Parse(Decode(bytes));
+
+	/// <summary>The text of a playlist file: UTF-8 unless a byte order mark says UTF-16, the mark itself dropped.</summary>
+	public static string Decode(byte[] bytes) => Decode(bytes.AsSpan());
+
+	private static string Decode(ReadOnlySpan<byte> bytes)
+	{
+		if (bytes.StartsWith((ReadOnlySpan<byte>)[0xEF, 0xBB, 0xBF])) return System.Text.Encoding.UTF8.GetString(bytes[3..]);
+		if (bytes.StartsWith((ReadOnlySpan<byte>)[0xFF, 0xFE])) return System.Text.Encoding.Unicode.GetString(bytes[2..]);
+		if (bytes.StartsWith((ReadOnlySpan<byte>)[0xFE, 0xFF])) return System.Text.Encoding.BigEndianUnicode.GetString(bytes[2..]);
+		return System.Text.Encoding.UTF8.GetString(bytes);
+	}
+
+	/// <summary>Why a picked file cannot be a playlist, or null when it can: a name with nothing
+	/// or a control character in it, too much text, or text that neither starts with #EXTM3U nor
+	/// holds an #EXTINF line.</summary>
+	public static M3uFileError? Check(string fileName, string text)
+	{
+		if (string.IsNullOrWhiteSpace(fileName) || fileName.Any(char.IsControl)) return M3uFileError.BadName;
+		if (text.Length > MaxFile) return M3uFileError.TooLarge;
+		var head = text.TrimStart();
+		if (!head.StartsWith("#EXTM3U", StringComparison.OrdinalIgnoreCase)
+			&& !text.Contains("#EXTINF", StringComparison.OrdinalIgnoreCase))
+			return M3uFileError.NotM3u;
+		return null;
+	}
+
 	/// <summary>
 	/// Captures key="value" pairs; a value cannot contain a double quote, and unquoted values are
 	/// not matched.
@@ -253,7 +290,7 @@ public static class M3uParser
 /// <summary>One problem the reader found.</summary>
 public sealed record M3uProblemRow(int Line, string Name, M3uProblem Reason);
 
-/// <summary>What <see cref="M3uParser.ParseFile"/> found while reading:
+/// <summary>What <see cref="M3uFile.ParseFile"/> found while reading:
 /// the problems, and how many entries it counted.</summary>
 public sealed class M3uReport
 {

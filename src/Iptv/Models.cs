@@ -182,3 +182,6 @@ public sealed record IptvEpisode(
     string? Plot,
     string? Image,
     int? DurationSecs);
+
+/// <summary>One provider category: its id, and the name it is shown under.</summary>
+public sealed record IptvCategory(string Id, string Name);

@@ -468,7 +468,7 @@ public static class IptvRepository
 			return null;
 		return item.Kind switch
 		{
-			IptvKind.Live => $"{a.Server}/live/{Seg(a.Username)}/{Seg(a.Password)}/{item.Id}.{liveExt}",
+			IptvKind.Live => $"{a.Server}/live/{Seg(a.Username)}/{Seg(a.Password)}/{item.Id}.{item.Ext ?? liveExt}",
 			IptvKind.Movie => $"{a.Server}/movie/{Seg(a.Username)}/{Seg(a.Password)}/{item.Id}.{item.Ext ?? "mp4"}",
 			_ => null,
 		};

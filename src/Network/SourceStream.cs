@@ -13,3 +13,25 @@ public sealed record AudioVariant(string Id, string Label, string Url, IReadOnly
     /// </summary>
     public IReadOnlyList<AnimeRendition> Renditions => Qualities ?? System.Array.Empty<AnimeRendition>();
 }
+
+/// <summary>
+/// One address to play and the headers to send with it.
+/// </summary>
+public sealed class SourceStream
+{
+    public string Url { get; set; } = "";
+
+    /// <summary>
+    /// Every address of the stream, the one to try first leading.
+    /// </summary>
+    public string[] Urls { get; set; } = [];
+
+    public Dictionary<string, string> Headers { get; set; } = new();
+}
+
+/// <summary>
+/// One source a walk can fall back to.
+/// </summary>
+public sealed class SourceOption
+{
+}

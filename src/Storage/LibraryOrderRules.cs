@@ -56,6 +56,10 @@ public static class LibraryOrderRules
         return hidden;
     }
 
+    /// <summary>The hidden file's value, keys in shipped order: "" for nothing hidden, read back by <see cref="HiddenFromKeys"/>.</summary>
+    public static string HiddenToKeys(IReadOnlySet<LibrarySection> hidden) =>
+        string.Join(",", Default.Where(hidden.Contains).Select(KeyOf));
+
     /// <summary>
     /// True when a favourite belongs under a folder that shows — Series or Movies by its type, and
     /// either of the two when the type is not known.

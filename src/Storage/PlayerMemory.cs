@@ -71,3 +71,18 @@ public static class PlayerMemory
             Storage.RememberedAspect = index;
     }
 }
+
+/// <summary>
+/// What <see cref="PlayerMemory"/> decides, without the store: a surface the memory applies to
+/// opens at the remembered value while remembering is on, and records only then.
+/// </summary>
+public static class PlayerMemoryRules
+{
+    /// <summary>The remembered speed, or 100, normal speed.</summary>
+    public static int StartSpeed(bool applies, bool remember, int remembered) => applies && remember ? remembered : 100;
+
+    /// <summary>The remembered aspect, or 0, "Auto".</summary>
+    public static int StartAspect(bool applies, bool remember, int remembered) => applies && remember ? remembered : 0;
+
+    public static bool Records(bool applies, bool remember) => applies && remember;
+}

@@ -51,6 +51,7 @@ namespace Renteno.Views
             _adding = addAccount;
             InitializeComponent();
             if (addAccount) FormBack.Visibility = Visibility.Visible;
+            FormBack.Click += (_, _) => Helpers.Nav.Back();
 
             Strings t = Localized.Ui;
             FormPageTitle.Text = CataloguePageTitle.Text =

@@ -60,8 +60,8 @@ public partial class PinEntryView : UserControl
         _dots = new[] { PinDot1, PinDot2, PinDot3, PinDot4 };
         PinCancel.Content = Localized.Ui.Cancel;
         // These purposes start at the new PIN; every other one takes the current PIN first.
-        _step = (purpose is PinPurpose.SetAndLock or PinPurpose.ChangeNoVerify
-                          or PinPurpose.RemoveNoVerify
+        _step = (purpose is PinPurpose.SetAndLock or PinPurpose.SetPin or PinPurpose.NewPinForServer
+                          or PinPurpose.ChangeNoVerify or PinPurpose.RemoveNoVerify
                  || (skipCurrentPin && purpose == PinPurpose.Change))
             ? Step.New : Step.Current;
         ShowStep();
@@ -212,6 +212,7 @@ public partial class PinEntryView : UserControl
                     {
                         PinPurpose.SetAndLock => _target is { } dest && MenuLock.SetPinAndLock(pin, dest),
                         PinPurpose.SetPin => MenuLock.SetPin(pin),
+                        PinPurpose.RemoveNoVerify => MenuLock.RemoveGranted(),
                         _ => MenuLock.ChangePin(pin),
                     };
                     if (ok) Finish(true);
