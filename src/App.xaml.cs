@@ -24,6 +24,7 @@ public partial class App : Application
     protected override void OnStartup(StartupEventArgs e)
     {
         base.OnStartup(e);
+        AuraTheme.Initialize();
         UiWatchdog.Start(Dispatcher);
         VlcEngine.Warm();
         QuietRestart.Start(() => MainWindow?.IsVisible == true, ReleaseInstance);

@@ -48,7 +48,7 @@ public partial class MainWindow : Window
         if (play) IptvStore.Activate(account);
         Open(start);
         if (play) (Nav.Current as IptvView)?.PlayStartupChannel(channel.StreamId);
-        Dispatcher.BeginInvoke(() =>
+        Dispatcher.InvokeAsync(() =>
         {
             Overlays.Children.Remove(_splash);
             TryAskReferral();

@@ -12,7 +12,7 @@ public enum CategoryKind
 }
 
 /// <summary>
-/// One newly released episode as the latest-episodes grid shows it: the series it belongs to, its
-/// season and number, and its still.
+/// One newly released episode as the latest-episodes grid shows it: the series it belongs to and
+/// the episode's still.
 /// </summary>
-public sealed record EpisodeCard(string ImdbId, string Title, int Season, int Episode, string? StillUrl);
+public sealed record EpisodeCard(string ImdbId, string Title, string? StillUrl);

@@ -53,7 +53,7 @@ public static class ApiClient
     /// </summary>
     public static async Task<List<EpisodeCard>?> FetchLatestEpisodesAsync(int limit, int offset)
         => (await GetJsonAsync<EpisodesDto>($"/latest-episodes?limit={limit}&offset={offset}{Viewer}").ConfigureAwait(false))?
-            .Items.Select(e => new EpisodeCard(e.Id, e.Title, e.Season, e.Episode, e.StillUrl)).ToList();
+            .Items.Select(e => new EpisodeCard(e.Id, e.Title, e.StillUrl)).ToList();
 
     /// <summary>
     /// Any failure, including a timeout or bad JSON, is logged and turned into null; a JSON body of
@@ -121,8 +121,6 @@ public static class ApiClient
     {
         public string Id { get; set; } = "";
         public string Title { get; set; } = "";
-        public int Season { get; set; }
-        public int Episode { get; set; }
         public string? StillUrl { get; set; }
     }
 

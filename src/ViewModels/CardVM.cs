@@ -95,6 +95,12 @@ public sealed class CardVM : INotifyPropertyChanged
         PlaysDirectly = continueRow,
     };
 
+    /// <summary>
+    /// A latest episode's card: its series, drawn with the episode's still.
+    /// </summary>
+    public static CardVM From(EpisodeCard card) =>
+        From(new ContentItem { ImdbId = card.ImdbId, Title = card.Title, Type = "tv", PosterUrl = card.StillUrl }, false);
+
     public event PropertyChangedEventHandler? PropertyChanged;
 
     void Set<T>(ref T field, T value, [CallerMemberName] string? name = null)

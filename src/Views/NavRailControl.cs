@@ -58,12 +58,8 @@ public sealed class NavRailControl : StackPanel
             };
             label.SetResourceReference(TextBlock.ForegroundProperty, d == open ? "Aura.Ink" : "Aura.Ink2");
             row.Children.Add(label);
-            var button = new Button
-            {
-                Content = row, Padding = new Thickness(12, 10, 12, 10), Margin = new Thickness(0, 0, 0, 4),
-                HorizontalContentAlignment = HorizontalAlignment.Left,
-                Background = System.Windows.Media.Brushes.Transparent, BorderThickness = new Thickness(0),
-            };
+            var button = new Button { Content = row, Margin = new Thickness(0, 0, 0, 4) };
+            button.SetResourceReference(StyleProperty, "SettingsActionRow");
             AutomationProperties.SetName(button, LabelFor(d));
             button.Click += (_, _) => Chosen?.Invoke(d);
             Children.Add(button);

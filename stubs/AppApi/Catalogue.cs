@@ -11,7 +11,7 @@ public sealed partial class AppApiServer
     public sealed record Title(string Id, string Name, string Type, int Year, params (int? TmdbId, string Name)[] Genres);
 
     /// <summary>One aired episode of a series.</summary>
-    public sealed record Episode(string SeriesId, string SeriesTitle, int Season, int Number, string? StillUrl);
+    public sealed record Episode(string SeriesId, string SeriesTitle, string? StillUrl);
 
     private readonly List<Title> _titles = new();
     private readonly List<Episode> _episodes = new();
@@ -56,7 +56,7 @@ public sealed partial class AppApiServer
                 {
                     items = s._episodes.Skip(offset).Take(limit).Select(e => new
                     {
-                        id = e.SeriesId, title = e.SeriesTitle, season = e.Season, episode = e.Number, stillUrl = e.StillUrl,
+                        id = e.SeriesId, title = e.SeriesTitle, stillUrl = e.StillUrl,
                     }).ToList(),
                 });
         });

@@ -48,8 +48,8 @@ public class CatalogueTests : IAsyncLifetime
         _api.Add(new Title("tt2", "Lost", "tv", 2004));
         _api.Add(new Title("tt3", "Ronin", "movie", 1998));
         _api.Add(new Title("tt4", "Fargo", "movie", 1996));
-        _api.Add(new AppApiServer.Episode("tt2", "Lost", 1, 1, null));
-        _api.Add(new AppApiServer.Episode("tt2", "Lost", 1, 2, "http://127.0.0.1/s.jpg"));
+        _api.Add(new AppApiServer.Episode("tt2", "Lost", "http://127.0.0.1/e1.jpg"));
+        _api.Add(new AppApiServer.Episode("tt2", "Lost", "http://127.0.0.1/e2.jpg"));
 
         var first = await ApiClient.FetchTrendingAsync("movie", 0);
         Assert.Equal(["tt4", "tt3", "tt1"], first!.Select(i => i.ImdbId));
@@ -58,7 +58,7 @@ public class CatalogueTests : IAsyncLifetime
         Assert.Equal("tt1", Assert.Single(rest!).ImdbId);
 
         var episodes = await ApiClient.FetchLatestEpisodesAsync(1, 1);
-        Assert.Equal(new("tt2", "Lost", 1, 1, null), Assert.Single(episodes!));
+        Assert.Equal(new("tt2", "Lost", "http://127.0.0.1/e1.jpg"), Assert.Single(episodes!));
     }
 
     [Fact]
