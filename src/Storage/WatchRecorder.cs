@@ -65,7 +65,7 @@ public static class WatchRecorder
         // delta 1 from S1E3 is S2E1.
         var all = seasons.Where(s => s.Episodes > 0)
             .OrderBy(s => s.Season)
-            .SelectMany(s => Enumerable.Range(1, s.Episodes).Select(e => (s.Season, Episode: e)))
+            .SelectMany(s => s.PlayableEpisodes.Select(e => (s.Season, Episode: e)))
             .ToList();
         var here = all.FindIndex(p => p.Season == season && p.Episode == episode);
         // An episode outside the known run yields null rather than a guess.

@@ -1,6 +1,7 @@
 using Renteno.Config;
 using Renteno.Iptv;
 using Renteno.Network;
+using Renteno.Storage;
 using Renteno.Stubs.IptvProvider;
 using Renteno.ViewModels;
 using Renteno.Views;
@@ -67,6 +68,10 @@ public sealed class ScreensTests : IAsyncLifetime
         Assert.Equal([1, 3], page.Seasons[1].PlayableEpisodes);
         // The meta line counts the episodes there are, not the highest numbers.
         Assert.Contains("2 seasons  ·  4 episodes", page.MetaOverride);
+
+        // The player finishing S2E1 rolls the progress on to the episode that exists, not to E2.
+        WatchRecorder.Record(page.ImdbId, page.Type, 2, 1, 59_000, 60_000, page.Seasons);
+        Assert.Equal((2, 3), WatchStore.All.Where(w => w.ImdbId == page.ImdbId).Select(w => (w.Season, w.Episode)).Single());
 
         // An entry with an address of its own reads as a film, whatever its kind.
         var flat = IptvCards.ToTitleDetail(_account, show with { Url = "http://127.0.0.1/x.mp4" }, IptvDetails.Empty);
