@@ -1,6 +1,7 @@
 using System.Threading;
 using System.Windows;
 using Renteno.Helpers;
+using Renteno.Network;
 using Renteno.Playback;
 
 namespace Renteno;
@@ -28,6 +29,11 @@ public partial class App : Application
         UiWatchdog.Start(Dispatcher);
         VlcEngine.Warm();
         QuietRestart.Start(() => MainWindow?.IsVisible == true, ReleaseInstance);
+        // The program has no sign-in step of its own: the stored device credentials are in use from the start.
+        ReferralClient.Start();
+        MainWindow = new MainWindow();
+        // A login start stays out of sight until a later launch asks for the window.
+        if (!LaunchRules.HasFlag(e.Args, LaunchRules.BackgroundFlag)) MainWindow.Show();
         // The show event is auto-reset, so the wait re-arms itself for every later launch.
         if (_show != null)
             ThreadPool.RegisterWaitForSingleObject(_show, (_, _) => Dispatcher.BeginInvoke(BringToFront),
