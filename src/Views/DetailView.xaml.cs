@@ -54,7 +54,7 @@ public partial class DetailView : UserControl
     /// when given. A details request already under way is shared rather than made again.
     /// </summary>
     public static DetailView ForIptv(IptvAccount account, IptvItem item, int? season = null, int? episode = null,
-        Task<IptvDetails>? details = null) =>
+        Task<IptvDetails?>? details = null) =>
         new(account, item, season, episode, details ?? IptvRepository.DetailsAsync(account, item));
 
     /// <summary>
@@ -71,9 +71,10 @@ public partial class DetailView : UserControl
     {
         // Loaded comes again each time the player above closes; the details are read once.
         if (_title is not null) return;
-        // A failed request leaves the entry's own name and picture with no seasons.
-        _details = await _detailsTask ?? IptvDetails.Empty;
-        _title = IptvCards.ToTitleDetail(_account, _item, _details);
+        // A failed request leaves the entry's own name and picture with no seasons; the play then
+        // asks for the details again.
+        _details = await _detailsTask;
+        _title = IptvCards.ToTitleDetail(_account, _item, _details ?? IptvDetails.Empty);
         TitleText.Text = _title.Title;
         MetaText.Text = _title.MetaOverride ?? "";
         OverviewText.Text = _title.Overview;
@@ -83,13 +84,10 @@ public partial class DetailView : UserControl
             // Without an episode asked for, the page opens on the one last watched, else on the
             // first.
             var record = WatchStore.All.FirstOrDefault(r => r.ImdbId == _title.ImdbId && r.IsSeries);
-            var season = _title.Seasons.FirstOrDefault(s => s.Season == (_season ?? record?.Season))
-                         ?? _title.Seasons[0];
-            _season = season.Season;
-            if (_episode is not { } n || !season.PlayableEpisodes.Contains(n))
-                _episode = record?.Season == _season && season.PlayableEpisodes.Contains(record.Episode)
-                    ? record.Episode
-                    : season.PlayableEpisodes[0];
+            var pick = EpisodePickerRules.InitialPick(_title.Seasons.Select(Playable).ToList(),
+                _season is { } asked && _episode is { } n ? new EpisodeRef(asked, n) : null,
+                record is null ? null : new EpisodeRef(record.Season, record.Episode), null);
+            (_season, _episode) = (pick.Season, pick.Episode);
             SeasonButton.Visibility = EpisodeButton.Visibility = Visibility.Visible;
         }
         PaintEpisode();
@@ -159,7 +157,7 @@ public partial class DetailView : UserControl
         else if (_title?.Seasons.FirstOrDefault(s => s.Season == value) is { } season)
         {
             _season = season.Season;
-            _episode = season.PlayableEpisodes[0];
+            _episode = EpisodePickerRules.SeasonLanding(Playable(season));
         }
         ClosePicker();
         PaintEpisode();
@@ -193,6 +191,8 @@ public partial class DetailView : UserControl
         }
         e.Handled = Picker.HandleKey(e.Key);
     }
+
+    private static SeasonPlayable Playable(SeasonInfo season) => new(season.Season, season.PlayableEpisodes);
 
     private static BitmapImage? Bitmap(string? url) =>
         Uri.TryCreate(url, UriKind.Absolute, out var uri) ? new BitmapImage(uri) : null;

@@ -60,7 +60,7 @@ public class VideoView : ContentControl
         if (_owner == null) return;
         if (_overlay == null)
         {
-            // The content moves to the overlay window once; it cannot have two parents.
+            // The content moves to the overlay window while loaded; it cannot have two parents.
             object content = Content;
             Content = null;
             _overlay = new Window
@@ -91,7 +91,14 @@ public class VideoView : ContentControl
             _owner.SizeChanged -= Track;
             _owner.StateChanged -= Track;
         }
-        _overlay?.Hide();
+        // The overlay closes with the view; its content comes back here, so a view loaded again (a
+        // page back from the back stack) builds a new overlay around it.
+        if (_overlay == null) return;
+        object content = _overlay.Content;
+        _overlay.Content = null;
+        _overlay.Close();
+        _overlay = null;
+        Content = content;
     }
 
     // Keeps the overlay window on this control's screen rectangle, and out of sight while the
