@@ -83,7 +83,7 @@ public partial class MainWindow : Window
         Strings t = Localized.Ui;
         list.Children.Add(Row(IptvAccountStrings.Ui.Accounts, IptvAccountStrings.Ui.AccountsHint, AuraIconPaths.Iptv, () => new IptvAccountsView()));
         list.Children.Add(Row(StartupChannelStrings.Ui.Title, StartupChannelStrings.Ui.Hint, AuraIconPaths.Play, () => new StartupChannelView()));
-        list.Children.Add(Row(t.SettingsStartPage, t.StartPageAutoHint, AuraIconPaths.Home, () => new LibrarySettingsView(LibrarySettingsView.Mode.StartPage)));
+        list.Children.Add(Row(t.SettingsStartPage, AuraStrings.Ui.StartPageHint, AuraIconPaths.Home, () => new LibrarySettingsView(LibrarySettingsView.Mode.StartPage)));
         list.Children.Add(Row(t.SettingsLibraryOrder, t.SettingsLibraryOrderHint, AuraIconPaths.Order, () => new LibrarySettingsView(LibrarySettingsView.Mode.LibraryOrder)));
         list.Children.Add(Row(t.EditMenu, t.EditMenuHint, AuraIconPaths.Menu, () => new MenuEditorView()));
         return new ScrollViewer { Content = list, VerticalScrollBarVisibility = ScrollBarVisibility.Auto };
@@ -135,14 +135,15 @@ public partial class MainWindow : Window
         };
         if (granted) return;
         // A change asks the current PIN, then a new one; with the grace only the new one is asked.
-        bool skip = purpose == PinPurpose.Change
-            && EditorPinGrace.Current.Answer(asksCurrentPin: true, thenNewPin: true) == PinGraceAnswer.SkipToNewPin;
+        if (purpose == PinPurpose.Change
+            && EditorPinGrace.Current.Answer(asksCurrentPin: true, thenNewPin: true) == PinGraceAnswer.SkipToNewPin)
+            purpose = PinPurpose.ChangeNoVerify;
         _pad = new PinEntryView(purpose, _ =>
         {
             Overlays.Children.Remove(_pad);
             _pad = null;
             TryAskReferral();
-        }, target, skip);
+        }, target);
         Overlays.Children.Add(_pad);
     }
 

@@ -67,6 +67,8 @@ public static class Nav
     public static void ShowIptv(FrameworkElement view)
     {
         _select?.Invoke(NavDestination.Iptv);
+        // A locked IPTV page shows its lock screen, and nothing goes on top of it.
+        if (Current is MenuLockView) return;
         Push(view);
     }
 

@@ -17,7 +17,7 @@ namespace Renteno.Views;
 /// Plays one film or episode from a position, and keeps its watch progress: every few seconds
 /// while it plays, when it ends and when the view closes.
 /// </summary>
-public partial class PlayerView : UserControl
+public partial class PlayerView : UserControl, IPlayerSurface
 {
     /// <summary>How often the position is written while playing.</summary>
     private static readonly TimeSpan RecordEvery = TimeSpan.FromSeconds(10);

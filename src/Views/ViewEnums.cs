@@ -15,8 +15,7 @@ public enum PinPurpose
     Verify,
     /// <summary>A change whose current PIN the settings trip already proved (PinGraceAnswer.SkipToNewPin): starts at the new PIN.</summary>
     ChangeNoVerify,
-    /// <summary>A remove whose current PIN the settings trip already proved (PinGraceAnswer.Granted): the pair
-    /// typed confirms it, and the lock goes through MenuLock.RemoveGranted.</summary>
+    /// <summary>A remove whose current PIN the settings trip already proved (PinGraceAnswer.Granted).</summary>
     RemoveNoVerify
 }
 
