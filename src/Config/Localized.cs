@@ -24,7 +24,6 @@ public static class Localized
     {
         ["en"] = new()
         {
-            Actors = "Actors",
             AnimeSeasonOne = "{0} season",
             AnimeSeasonMany = "{0} seasons",
             AnimeEpisodeOne = "{0} episode",
@@ -64,8 +63,6 @@ public static class Localized
             IptvTabSeries = "Series",
             LabelAspect = "Aspect ratio",
             LoadFailed = "Could not load",
-            MaintenanceBody = "We are doing some work on our servers. Please try again soon.",
-            MaintenanceTitle = "Under maintenance",
             PinConfirm = "Enter the new PIN again",
             PinEnter = "Enter your PIN",
             PinEnterNew = "Enter a new PIN",
@@ -91,7 +88,6 @@ public static class Localized
         },
         ["tr"] = new()
         {
-            Actors = "Oyuncular",
             AnimeSeasonOne = "{0} sezon",
             AnimeSeasonMany = "{0} sezon",
             AnimeEpisodeOne = "{0} bölüm",
@@ -131,8 +127,6 @@ public static class Localized
             IptvTabSeries = "Diziler",
             LabelAspect = "En boy oranı",
             LoadFailed = "Yüklenemedi",
-            MaintenanceBody = "Sunucularımızda çalışma yapıyoruz. Lütfen birazdan tekrar dene.",
-            MaintenanceTitle = "Bakımdayız",
             PinConfirm = "Yeni PIN'i tekrar gir",
             PinEnter = "PIN'ini gir",
             PinEnterNew = "Yeni bir PIN gir",
@@ -165,7 +159,6 @@ public static class Localized
 /// </summary>
 public sealed record Strings
 {
-    public required string Actors { get; init; }
     public required string AnimeSeasonOne { get; init; }
     public required string AnimeSeasonMany { get; init; }
     public required string AnimeEpisodeOne { get; init; }
@@ -205,8 +198,6 @@ public sealed record Strings
     public required string IptvTabSeries { get; init; }
     public required string LabelAspect { get; init; }
     public required string LoadFailed { get; init; }
-    public required string MaintenanceBody { get; init; }
-    public required string MaintenanceTitle { get; init; }
     public required string PinConfirm { get; init; }
     public required string PinEnter { get; init; }
     public required string PinEnterNew { get; init; }

@@ -1,6 +1,5 @@
 namespace Renteno.Storage;
 
-
 /// <summary>
 /// The Library page's arrangement, without the store or the UI — the folders
 /// saved as comma-separated keys. A saved key that no longer names a folder is

@@ -1,3 +1,4 @@
+using System.Security.Cryptography;
 using System.Text.Json;
 using System.Text.Json.Serialization;
 using Renteno.Config;
@@ -15,17 +16,14 @@ public sealed class StoredCredentials
 
 /// <summary>
 /// The small settings that have no file of their own: watch progress, the player's remembered
-/// speed and aspect, the theme, and the device credentials. One JSON file in the data folder,
-/// read once when first used and written whole on every change.
+/// speed and aspect, the theme, and the device credentials. One JSON document in the data folder,
+/// sealed for the current Windows user with DPAPI like IptvStore's files, read once when first
+/// used and written whole on every change.
 /// </summary>
-/// <remarks>
-/// Plain text like the neighbouring list files; it holds nothing that needs hiding from the
-/// user who owns the folder.
-/// </remarks>
 public sealed class SecureStorage
 {
     const string LogFile = "storage.log";
-    const string FileName = "secure_storage.json";
+    const string FileName = "secure_storage.bin";
 
     /// <summary>The one store of the process.</summary>
     public static SecureStorage Shared { get; } = new();
@@ -124,9 +122,11 @@ public sealed class SecureStorage
     {
         try
         {
-            return File.Exists(_path) ? JsonSerializer.Deserialize<Data>(File.ReadAllText(_path)) ?? new() : new();
+            return File.Exists(_path)
+                ? JsonSerializer.Deserialize<Data>(ProtectedData.Unprotect(File.ReadAllBytes(_path), null, DataProtectionScope.CurrentUser)) ?? new()
+                : new();
         }
-        catch (Exception ex) when (ex is IOException or UnauthorizedAccessException or JsonException)
+        catch (Exception ex) when (ex is IOException or UnauthorizedAccessException or JsonException or CryptographicException)
         {
             // A file that cannot be read starts the store empty; the next write replaces it.
             FileLog.Append(LogFile, $"{FileName} read failed, starting empty: {ex.Message}");
@@ -140,7 +140,7 @@ public sealed class SecureStorage
         {
             // Temp + move, so a crash mid-write leaves the old file whole.
             string tmp = _path + ".tmp";
-            File.WriteAllText(tmp, JsonSerializer.Serialize(_data));
+            File.WriteAllBytes(tmp, ProtectedData.Protect(JsonSerializer.SerializeToUtf8Bytes(_data), null, DataProtectionScope.CurrentUser));
             File.Move(tmp, _path, overwrite: true);
         }
         catch (Exception ex) when (ex is IOException or UnauthorizedAccessException)
