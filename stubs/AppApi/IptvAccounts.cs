@@ -18,12 +18,6 @@ public sealed partial class AppApiServer
         lock (_iptvLists) return _iptvLists.TryGetValue(token, out var list) ? list : null;
     }
 
-    /// <summary>The account the holder of <paramref name="token"/> uploaded to the single endpoint, or null.</summary>
-    public JsonElement? IptvAccount(string token = "")
-    {
-        lock (_iptvLists) return _iptvSingles.TryGetValue(token, out var account) ? account : null;
-    }
-
     private static string TokenOf(HttpRequest request) =>
         request.Headers.Authorization.ToString() is { Length: > 7 } h && h.StartsWith("Bearer ") ? h[7..] : "";
 

@@ -1,7 +1,7 @@
-// The referral routes of the app API stand-in (see AppApiServer.cs): each device token is one user
-// with at most one code and PIN, one entry of someone else's code within a window after it was first
-// seen, the hardware it reported, and the seconds it watched per title. Refusals carry the error
-// words the client's ReferralRules.ErrorFor reads.
+// The referral routes of the app API stand-in (see AppApiServer.cs): each device token (none counts
+// as one user too) is one user with at most one code and PIN, one entry of someone else's code within
+// a window after it was first seen, the hardware it reported, and the seconds it watched per title.
+// Refusals carry the error words the client's ReferralRules.ErrorFor reads.
 using System.Net;
 using System.Text.Json;
 using Microsoft.AspNetCore.Builder;
@@ -67,13 +67,11 @@ public sealed partial class AppApiServer
         referral.MapPost("/watch", (HttpContext http, AppApiServer s, WatchBody body) => s.Referral(http, u => Watch(u, body)));
     }
 
-    /// <summary>Finds (or first meets) the user behind the bearer token and runs one call for it under the lock.</summary>
+    /// <summary>Finds (or first meets) the user behind the bearer token, or the one with none, and runs one
+    /// call for it under the lock.</summary>
     private IResult Referral(HttpContext http, Func<ReferralUser, IResult> call)
     {
-        var auth = http.Request.Headers.Authorization.ToString();
-        if (!auth.StartsWith("Bearer ", StringComparison.Ordinal) || auth.Length == 7)
-            return Refuse(401, "unauthorized");
-        var token = auth[7..];
+        var token = TokenOf(http.Request);
         lock (_referralGate)
         {
             if (!_referralUsers.TryGetValue(token, out var user))

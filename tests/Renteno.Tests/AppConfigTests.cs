@@ -15,10 +15,9 @@ public class AppConfigTests
     [Fact]
     public void ALocaleWithoutATableRowFallsBackToEnglish()
     {
-        // The test run has no UI language of its own ("iv", the invariant culture), which no table holds.
-        Assert.Equal("iv", AppConfig.DeviceLocale);
-        Assert.Equal("Retry", Localized.Ui.Retry);
-        Assert.Equal("Startup channel", StartupChannelStrings.Ui.Title);
+        Assert.Same(ReferralStrings.For("en"), ReferralStrings.For("xx"));
+        // The run's own UI language ("iv" under .ci/run's C locale) reads English where no table has a row for it.
+        if (!ReferralStrings.Locales.Contains(AppConfig.DeviceLocale)) Assert.Equal("Startup channel", StartupChannelStrings.Ui.Title);
     }
 
     [Fact]

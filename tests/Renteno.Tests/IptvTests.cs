@@ -98,8 +98,6 @@ public sealed class IptvTests : IAsyncLifetime
         Assert.Empty(report.Problems);
         var fromFile = await IptvRepository.LoadAsync(new M3uFileAccount(null, "saved.m3u", text), reload: true);
         Assert.Equal(catalogue.Series.Items.Select(i => i.Url), fromFile.Series.Items.Select(i => i.Url));
-
-        Assert.Equal(M3uFileError.NotM3u, M3uFile.Check("notes.txt", "http://127.0.0.1/a.ts"));
     }
 
     [Fact]

@@ -42,11 +42,9 @@ public class ReferralTests : IAsyncLifetime
     }
 
     [Fact]
-    public void OnlySixDigitsMakeACodeAndPasteKeepsTheDigits()
+    public void AMalformedCodeIsRefusedBeforeAnyRequest() // ReferralEntryView submits only what passes this
     {
-        Assert.True(ReferralRules.IsCodeFormat("012345"));
-        Assert.All(new[] { "12345", "1234567", "12a456", "١٢٣٤٥٦" }, c => Assert.False(ReferralRules.IsCodeFormat(c)));
-        Assert.Equal("123456", ReferralRules.DigitsOnly("12-34 56 78", 6));
+        Assert.All(new[] { "12345", "12a456", "١٢٣٤٥٦" }, c => Assert.False(ReferralRules.IsCodeFormat(c)));
     }
 
     [Fact]

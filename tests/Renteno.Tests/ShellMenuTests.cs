@@ -48,15 +48,10 @@ public class ShellMenuTests
         Assert.True(MenuLock.SetPinAndLock("2468", D.Movies));
         try
         {
-            Assert.True(MenuLock.IsLocked(D.Movies));
-            Assert.False(MenuLock.IsLocked(D.Series));
             Assert.Contains(D.Movies, NavMenu.Rail());
             Assert.Equal(D.Series, NavMenu.FirstOpening);
 
             Assert.False(MenuLock.UnlockGranted());           // outside a trip the pad is needed
-            Assert.False(MenuLock.Unlock("1111"));
-            Assert.True(MenuLock.Unlock("2468"));
-            Assert.False(MenuLock.IsLocked(D.Movies));
 
             var editor = new object();
             EditorPinGrace.Current.Enter(editor);

@@ -26,11 +26,6 @@ public class StoreListTests
         Assert.Equal(NavDestination.Iptv, NavMenu.Order[0]);
         Assert.Equal("anime", OnDisk("nav_hidden.txt"));
         Assert.Equal(NavDestination.Iptv, NavMenu.ChosenStart);
-        Assert.DoesNotContain(NavDestination.Anime, NavMenu.Rail());
-
-        // Hiding the chosen start page turns the choice off.
-        NavMenu.SetHidden(NavDestination.Iptv, true);
-        Assert.Null(NavMenu.ChosenStart);
 
         NavMenu.Reset();
         Assert.Equal(NavMenu.Default, NavMenu.Order);

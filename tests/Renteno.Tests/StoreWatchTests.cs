@@ -28,23 +28,22 @@ public class StoreWatchTests
     }
 
     [Fact]
-    public void TheSpeedIsRememberedOnlyWhileSwitchedOnAndWhereItApplies()
+    public void TheLivePlayersAspectIsRememberedOnlyWhileSwitchedOn()
     {
-        PlayerMemory.RememberSpeed = false;
-        PlayerMemory.RecordSpeed(applies: true, 150);
-        Assert.Equal(100, PlayerMemory.StartSpeed(applies: true));
+        // As IptvLivePlayerView records the aspect on a change and reads it when it opens.
+        PlayerMemory.RememberAspect = false;
+        PlayerMemory.RecordAspect(applies: true, 2);
+        Assert.Equal(0, PlayerMemory.StartAspect(applies: true));
 
-        PlayerMemory.RememberSpeed = true;
-        PlayerMemory.RecordSpeed(applies: true, 150);
-        PlayerMemory.RecordSpeed(applies: false, 200);
-        Assert.Equal(150, PlayerMemory.StartSpeed(applies: true));
-        Assert.Equal(100, PlayerMemory.StartSpeed(applies: false));
+        PlayerMemory.RememberAspect = true;
+        PlayerMemory.RecordAspect(applies: true, 2);
+        Assert.Equal(2, PlayerMemory.StartAspect(applies: true));
 
-        // Switching it off and on again starts over at normal speed.
-        PlayerMemory.RememberSpeed = false;
-        PlayerMemory.RememberSpeed = true;
-        Assert.Equal(100, PlayerMemory.StartSpeed(applies: true));
-        PlayerMemory.RememberSpeed = false;
+        // Switching it off and on again starts over at Auto.
+        PlayerMemory.RememberAspect = false;
+        PlayerMemory.RememberAspect = true;
+        Assert.Equal(0, PlayerMemory.StartAspect(applies: true));
+        PlayerMemory.RememberAspect = false;
     }
 
     [Fact]
