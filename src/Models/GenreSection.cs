@@ -12,10 +12,5 @@ public sealed class GenreSection
     /// </summary>
     public int TmdbId { get; set; }
 
-    /// <summary>
-    /// The anime or short shelf's own category id, which their pages are asked for.
-    /// </summary>
-    public string AnimeCategory { get; set; } = "";
-
     public List<ContentItem> Items { get; set; } = new();
 }
