@@ -49,7 +49,9 @@ public partial class App : Application
     /// <summary>Lets the next launch become the running instance.</summary>
     static void ReleaseInstance()
     {
+        // Closed as well as released, so the name dies with this handle and the successor claims it anew.
         _instance?.ReleaseMutex();
+        _instance?.Dispose();
         _instance = null;
     }
 

@@ -27,7 +27,8 @@ public partial class MainWindow : Window
     public MainWindow()
     {
         InitializeComponent();
-        Nav.Attach(Page, Open, AskPin, SetImmersive);
+        Nav.Attach(Page, Open, AskPin, SetImmersive, ShowOverlay);
+        RailColumn.Width = AuraLayout.SidebarColumnWidth;
         Nav.Changed += OnPageChanged;
         Rail.Chosen += Open;
         NavMenu.Changed += DrawRail;
@@ -68,6 +69,8 @@ public partial class MainWindow : Window
     {
         NavDestination.Movies => new CategoryView(NavRailControl.LabelFor(d), 0, "movie", CategoryKind.Latest),
         NavDestination.Series => new CategoryView(NavRailControl.LabelFor(d), 0, "tv", CategoryKind.Latest),
+        NavDestination.Library => new LibraryView(),
+        NavDestination.Search => new SearchView(),
         NavDestination.Iptv => new IptvView(),
         NavDestination.Settings => SettingsPage(),
         // src holds no page for the others: their title stands in.
@@ -79,14 +82,33 @@ public partial class MainWindow : Window
     {
         var list = new StackPanel { Margin = AuraLayout.PagePadding, MaxWidth = 760, HorizontalAlignment = HorizontalAlignment.Left };
         list.Children.Add(new LockPinCard());
+        list.Children.Add(new ReferralCard());
+        list.Children.Add(new AppearanceCard());
         list.Children.Add(new SettingsPreview());
+        list.Children.Add(new PlayerPrefCard());
         Strings t = Localized.Ui;
         list.Children.Add(Row(IptvAccountStrings.Ui.Accounts, IptvAccountStrings.Ui.AccountsHint, AuraIconPaths.Iptv, () => new IptvAccountsView()));
-        list.Children.Add(Row(StartupChannelStrings.Ui.Title, StartupChannelStrings.Ui.Hint, AuraIconPaths.Play, () => new StartupChannelView()));
+        // The arrangement belongs to the active account: with none, there is nothing to arrange.
+        if (IptvStore.Account != null)
+            list.Children.Add(Row(ArrangeStrings.Ui.CategoriesAndChannels, ArrangeStrings.Ui.CategoriesHint, AuraIconPaths.Order, () => new IptvArrangeView()));
+        var startup = Row(StartupChannelStrings.Ui.Title, StartupChannelSummary(), AuraIconPaths.Play, () => new StartupChannelView());
+        // The summary follows the stored channel while the page is up.
+        Action follow = () => startup.Dispatcher.BeginInvoke(() => SetHint(startup, StartupChannelSummary()));
+        startup.Loaded += (_, _) => { StartupChannelStore.Changed += follow; SetHint(startup, StartupChannelSummary()); };
+        startup.Unloaded += (_, _) => StartupChannelStore.Changed -= follow;
+        list.Children.Add(startup);
         list.Children.Add(Row(t.SettingsStartPage, AuraStrings.Ui.StartPageHint, AuraIconPaths.Home, () => new LibrarySettingsView(LibrarySettingsView.Mode.StartPage)));
         list.Children.Add(Row(t.SettingsLibraryOrder, t.SettingsLibraryOrderHint, AuraIconPaths.Order, () => new LibrarySettingsView(LibrarySettingsView.Mode.LibraryOrder)));
         list.Children.Add(Row(t.EditMenu, t.EditMenuHint, AuraIconPaths.Menu, () => new MenuEditorView()));
         return new ScrollViewer { Content = list, VerticalScrollBarVisibility = ScrollBarVisibility.Auto };
+    }
+
+    /// <summary>Which channel plays at start, and on which account, or "none".</summary>
+    private static string StartupChannelSummary()
+    {
+        var channel = StartupChannelStore.Current;
+        var account = IptvStore.Accounts.FirstOrDefault(a => IptvAccountList.Id(a) == channel?.AccountId);
+        return StartupChannelRules.Label(channel, account?.DisplayName, StartupChannelStrings.Ui.None);
     }
 
     private static Button Row(string label, string hint, string icon, Func<FrameworkElement> page)
@@ -103,6 +125,10 @@ public partial class MainWindow : Window
         row.Click += (_, _) => Nav.Push(page());
         return row;
     }
+
+    /// <summary>The second line of a settings row.</summary>
+    private static void SetHint(Button row, string hint) =>
+        ((TextBlock)((StackPanel)((Grid)row.Content).Children[1]).Children[1]).Text = hint;
 
     private void DrawRail() => Rail.Show(NavMenu.Rail(keep: _open), _open);
 
@@ -155,14 +181,35 @@ public partial class MainWindow : Window
             MaintenanceUp: false, PinUp: _pad != null, OtherModalUp: false, PlayerUp: Nav.Current is IPlayerSurface);
         if (overlays.AnyUp) return;
         ReferralStore.MarkPromptAsked();
-        ReferralEntryView? prompt = null;
-        prompt = new ReferralEntryView(firstLaunch: true, _ => Overlays.Children.Remove(prompt));
-        Overlays.Children.Add(prompt);
+        Action? close = null;
+        close = ShowOverlay(new ReferralEntryView(firstLaunch: true, _ => close()), sheet: true);
+    }
+
+    /// <summary>
+    /// Lays <paramref name="view"/> over the window and returns what takes it down. With
+    /// <paramref name="sheet"/> it sits centred on a sheet over a scrim that takes the clicks;
+    /// without, the view brings its own scrim (the PIN pad).
+    /// </summary>
+    private Action ShowOverlay(FrameworkElement view, bool sheet)
+    {
+        FrameworkElement layer = view;
+        if (sheet)
+        {
+            var card = new Border { Child = view, CornerRadius = new CornerRadius(12), HorizontalAlignment = HorizontalAlignment.Center, VerticalAlignment = VerticalAlignment.Center };
+            card.SetResourceReference(Border.BackgroundProperty, "Aura.Sheet");
+            var scrim = new Grid { Children = { card } };
+            scrim.SetResourceReference(Panel.BackgroundProperty, "Aura.Scrim");
+            layer = scrim;
+        }
+        Overlays.Children.Add(layer);
+        return () => Overlays.Children.Remove(layer);
     }
 
     /// <summary>Full screen with the rail hidden, or back to the window as it was.</summary>
     private void SetImmersive(bool on)
     {
+        // A call for the state already shown changes nothing, so no stale state is restored.
+        if (on == (RailBand.Visibility == Visibility.Collapsed)) return;
         if (on) _beforeImmersive = WindowState;
         RailBand.Visibility = on ? Visibility.Collapsed : Visibility.Visible;
         RailColumn.Width = on ? new GridLength(0) : AuraLayout.SidebarColumnWidth;

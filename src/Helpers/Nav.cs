@@ -17,6 +17,7 @@ public static class Nav
     private static Action<NavDestination>? _select;
     private static Action<PinPurpose, NavDestination?>? _askPin;
     private static Action<bool>? _immersive;
+    private static Func<FrameworkElement, bool, Action>? _overlay;
 
     /// <summary>Raised after the page on screen changed.</summary>
     internal static event Action? Changed;
@@ -26,8 +27,10 @@ public static class Nav
 
     /// <summary>Called once by the main window with its page area and the parts only it can do.</summary>
     internal static void Attach(ContentControl host, Action<NavDestination> select,
-                                Action<PinPurpose, NavDestination?> askPin, Action<bool> immersive)
+                                Action<PinPurpose, NavDestination?> askPin, Action<bool> immersive,
+                                Func<FrameworkElement, bool, Action> overlay)
     {
+        _overlay = overlay;
         _host = host;
         _select = select;
         _askPin = askPin;
@@ -62,6 +65,12 @@ public static class Nav
 
     /// <summary>Full screen with the rail hidden, or back to the window.</summary>
     public static void SetImmersive(bool on) => _immersive?.Invoke(on);
+
+    /// <summary>
+    /// Lays <paramref name="view"/> over the window, on a sheet over a scrim when <paramref name="sheet"/>
+    /// (a view with its own scrim, as the PIN pad, passes false); the returned action takes it down.
+    /// </summary>
+    public static Action Overlay(FrameworkElement view, bool sheet = true) => _overlay?.Invoke(view, sheet) ?? (() => { });
 
     /// <summary>Switches to the IPTV destination, then shows <paramref name="view"/> on it.</summary>
     public static void ShowIptv(FrameworkElement view)

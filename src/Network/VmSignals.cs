@@ -43,7 +43,7 @@ public static class VmSignals
             // A missing key or value gives null to SignalValue rather than throwing.
             return ReferralRules.SignalValue(k?.GetValue(name)?.ToString());
         }
-        catch (Exception ex) when (ex is SecurityException or UnauthorizedAccessException or System.IO.IOException or NullReferenceException)
+        catch (Exception ex) when (ex is SecurityException or UnauthorizedAccessException or System.IO.IOException)
         {
             // best-effort, but a log line explaining the gap beats a silently null column.
             FileLog.Append("referral.log", $"registry {name} unreadable ({ex.GetType().Name})");

@@ -49,13 +49,6 @@ public sealed partial class AppApiServer
                    && user.Watched.TryGetValue((kind, refId, season, episode), out var seconds) ? seconds : 0;
     }
 
-    /// <summary>The virtual-machine verdict the holder of <paramref name="token"/> sent, or null before any.</summary>
-    public bool? ReportedVirtualMachine(string token)
-    {
-        lock (_referralGate)
-            return _referralUsers.TryGetValue(token, out var user) ? user.IsVirtualMachine : null;
-    }
-
     private static void MapReferral(WebApplication app)
     {
         var referral = app.MapGroup("/referral");

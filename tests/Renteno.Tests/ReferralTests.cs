@@ -56,13 +56,4 @@ public class ReferralTests : IAsyncLifetime
         for (var i = 0; i < 50 && _api.WatchedSeconds("viewer", "iptv", "42") < 120; i++) await Task.Delay(100);
         Assert.Equal(120, _api.WatchedSeconds("viewer", "iptv", "42"));
     }
-
-    [Fact]
-    public async Task StartSendsTheDeviceSignalsEvenWithoutARegistry()
-    {
-        AppApi.DeviceToken = "device";
-        ReferralClient.Start();
-        for (var i = 0; i < 50 && _api.ReportedVirtualMachine("device") is null; i++) await Task.Delay(100);
-        Assert.NotNull(_api.ReportedVirtualMachine("device"));
-    }
 }

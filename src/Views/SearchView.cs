@@ -1,0 +1,7 @@
+using System.Windows.Controls;
+
+namespace Renteno.Views;
+
+public class SearchView : UserControl
+{
+}
