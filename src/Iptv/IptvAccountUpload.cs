@@ -1,3 +1,10 @@
+using System.Net.Http;
+using System.Security.Cryptography;
+using Renteno.Config;
+using Renteno.Helpers;
+using Renteno.Network;
+using Renteno.Storage;
+
 namespace Renteno.Iptv;
 
 /// <summary>
@@ -108,31 +115,30 @@ public static class IptvAccountSync
 
     static async Task PushAsync()
     {
-        var list = Renteno.Storage.IptvStore.List;
+        var list = IptvStore.List;
         // The fingerprint is the hash of the list body, so a list the API already holds is not
         // sent again, after a relaunch too.
-        var fingerprint = Convert.ToHexString(System.Security.Cryptography.SHA256.HashData(
+        var fingerprint = Convert.ToHexString(SHA256.HashData(
             list.Count == 0 ? [] : IptvAccountUpload.ListBody(list))).ToLowerInvariant();
-        if (Renteno.Storage.IptvStore.SyncedFingerprint == fingerprint) return;
-        using var http = Renteno.Network.AppApi.Client(20);
+        if (IptvStore.SyncedFingerprint == fingerprint) return;
+        using var http = AppApi.Client(20);
         var result = await IptvAccountUpload.SendAsync(list, async request =>
         {
-            using var message = new System.Net.Http.HttpRequestMessage(new System.Net.Http.HttpMethod(request.Method),
-                Renteno.Config.AppConfig.AppApiUrl + request.Path);
+            using var message = new HttpRequestMessage(new HttpMethod(request.Method), AppConfig.AppApiUrl + request.Path);
             if (request.Body is not null)
-                message.Content = new System.Net.Http.ByteArrayContent(request.Body)
+                message.Content = new ByteArrayContent(request.Body)
                 { Headers = { ContentType = new("application/json") } };
             try
             {
                 using var response = await http.SendAsync(message);
                 return (int)response.StatusCode;
             }
-            catch (Exception ex) when (ex is System.Net.Http.HttpRequestException or TaskCanceledException or InvalidOperationException)
+            catch (Exception ex) when (ex is HttpRequestException or TaskCanceledException or InvalidOperationException)
             {
                 return 0;
             }
         });
-        if (IptvAccountUpload.Stored(result.Status)) Renteno.Storage.IptvStore.SyncedFingerprint = fingerprint;
-        else Renteno.Helpers.FileLog.Append(LogFile, $"IPTV account sync not stored: {result.Status}");
+        if (IptvAccountUpload.Stored(result.Status)) IptvStore.SyncedFingerprint = fingerprint;
+        else FileLog.Append(LogFile, $"IPTV account sync not stored: {result.Status}");
     }
 }

@@ -42,6 +42,11 @@ public sealed class ContentItem
     /// </summary>
     public string? ShelfBadge { get; set; }
 
+    /// <summary>
+    /// The channel the title comes from, drawn under its card in a category; null when there is none.
+    /// </summary>
+    public string? Channel { get; set; }
+
     public bool IsSeries => Type == "tv";
 
     public bool HasRating => !string.IsNullOrEmpty(ImdbRating);

@@ -85,6 +85,7 @@ public static class ApiClient
         public bool HasTurkishAudio { get; set; }
         public bool HasTurkishSubtitle { get; set; }
         public bool HasTurkishOriginal { get; set; }
+        public string? Channel { get; set; }
 
         public ContentItem ToItem() => new()
         {
@@ -97,6 +98,7 @@ public static class ApiClient
             HasTurkishAudio = HasTurkishAudio,
             HasTurkishSubtitle = HasTurkishSubtitle,
             HasTurkishOriginal = HasTurkishOriginal,
+            Channel = Channel,
         };
     }
 

@@ -127,7 +127,8 @@ public static class IptvFileReport
         }
 
         var rows = new StackPanel();
-        // If the width resource is missing, NaN gives the first column an auto width.
+        // The line column's width is App.xaml's Size.IptvReportLine; GridLength refuses the NaN a
+        // missing key would give.
         var lineWidth = scope.TryFindResource("Size.IptvReportLine") is double width ? width : double.NaN;
         // Only the first MaxRows problems get rows; with 620 problems, 500 rows are built and the
         // tail line reports 120 more.
