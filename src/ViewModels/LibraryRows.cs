@@ -1,10 +1,10 @@
-namespace Renteno.ViewModels;
-
 using System.Collections.Generic;
 using System.Linq;
 using Renteno.Iptv;
 using Renteno.Network;
 using Renteno.Storage;
+
+namespace Renteno.ViewModels;
 
 /// <summary>
 /// What the Library page draws, without the page: the sections of <see cref="LibraryOrder.Order"/>

@@ -130,7 +130,7 @@ public partial class LibrarySettingsView : UserControl
         ResetButton.IsEnabled = !LibraryOrder.IsDefault;
     }
 
-    private static string SectionLabel(LibrarySection s) => s switch
+    internal static string SectionLabel(LibrarySection s) => s switch
     {
         LibrarySection.Continue => Localized.Ui.SectionContinue,
         LibrarySection.FavMovies => Localized.Ui.FavoriteMovies,

@@ -56,7 +56,7 @@ public class LibraryView : UserControl
         _rows.Children.Add(Heading(NavRailControl.LabelFor(NavDestination.Library), 28));
         foreach (var (section, cards) in LibraryRows.Build())
         {
-            _rows.Children.Add(Heading(SectionLabel(section), 18));
+            _rows.Children.Add(Heading(LibrarySettingsView.SectionLabel(section), 18));
             if (section != LibrarySection.FavPeople)
             {
                 _rows.Children.Add(new ItemsControl { ItemsSource = cards, ItemsPanel = Wrap, ItemContainerStyle = Slot });
@@ -79,15 +79,4 @@ public class LibraryView : UserControl
         heading.SetResourceReference(TextBlock.ForegroundProperty, "Aura.Ink");
         return heading;
     }
-
-    static string SectionLabel(LibrarySection s) => s switch
-    {
-        LibrarySection.Continue => Localized.Ui.SectionContinue,
-        LibrarySection.FavMovies => Localized.Ui.FavoriteMovies,
-        LibrarySection.FavSeries => Localized.Ui.FavoriteSeries,
-        LibrarySection.FavAnime => Localized.Ui.FavoriteAnime,
-        LibrarySection.FavShort => Localized.Ui.FavoriteShort,
-        LibrarySection.FavPeople => FavPeopleTagStrings.Ui.FavoriteActors,
-        _ => Localized.Ui.FavoriteChannels,
-    };
 }
