@@ -1,7 +1,9 @@
 using System.Globalization;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Documents;
 using System.Windows.Input;
+using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using Renteno.Config;
 using Renteno.Helpers;
@@ -30,6 +32,8 @@ public partial class DetailView : UserControl
     /// Whether the open picker lists episodes rather than seasons.
     /// </summary>
     private bool _pickingEpisode;
+    /// <summary>How many lines of the overview show before "Read more".</summary>
+    private const int OverviewLines = 4;
 
     private DetailView(IptvAccount account, IptvItem item, int? season, int? episode, Task<IptvDetails?> details)
     {
@@ -51,7 +55,8 @@ public partial class DetailView : UserControl
 
     /// <summary>
     /// The page of an IPTV entry, pointed at <paramref name="season"/>/<paramref name="episode"/>
-    /// when given. A details request already under way is shared rather than made again.
+    /// when given and no progress is stored (<see cref="DetailPick"/>). A details request already
+    /// under way is shared rather than made again.
     /// </summary>
     public static DetailView ForIptv(IptvAccount account, IptvItem item, int? season = null, int? episode = null,
         Task<IptvDetails?>? details = null) =>
@@ -69,29 +74,91 @@ public partial class DetailView : UserControl
 
     private async void OnLoaded(object sender, RoutedEventArgs e)
     {
-        // Loaded comes again each time the player above closes; the details are read once.
-        if (_title is not null) return;
+        // Loaded comes again each time the player above closes; the details are read once, and
+        // the pick is made again from the stored progress, which a finished episode moved on.
+        if (_title is not null) { Pick(); return; }
         // A failed request leaves the entry's own name and picture with no seasons; the play then
         // asks for the details again.
         _details = await _detailsTask;
+        ShowDetails();
+        PlayButton.IsEnabled = true;
+    }
+
+    /// <summary>
+    /// Paints the page from the details, or from the entry alone when they failed.
+    /// </summary>
+    private void ShowDetails()
+    {
         _title = IptvCards.ToTitleDetail(_account, _item, _details ?? IptvDetails.Empty);
         TitleText.Text = _title.Title;
         MetaText.Text = _title.MetaOverride ?? "";
-        OverviewText.Text = _title.Overview;
+        ShowOverview(_title.Overview);
         Art.Source = Bitmap(_title.BackdropUrl) ?? Art.Source;
-        if (_title.Seasons.Count > 0)
-        {
-            // Without an episode asked for, the page opens on the one last watched, else on the
-            // first.
-            var record = WatchStore.All.FirstOrDefault(r => r.ImdbId == _title.ImdbId && r.IsSeries);
-            var pick = EpisodePickerRules.InitialPick(_title.Seasons.Select(Playable).ToList(),
-                _season is { } asked && _episode is { } n ? new EpisodeRef(asked, n) : null,
-                record is null ? null : new EpisodeRef(record.Season, record.Episode), null);
-            (_season, _episode) = (pick.Season, pick.Episode);
-            SeasonButton.Visibility = EpisodeButton.Visibility = Visibility.Visible;
-        }
+        ShowSimilar();
+        Pick();
+    }
+
+    /// <summary>
+    /// A series points at the episode <see cref="DetailPick.Of"/> gives, with its season and
+    /// episode buttons.
+    /// </summary>
+    private void Pick()
+    {
+        if (_title!.Seasons.Count == 0) return;
+        var pick = DetailPick.Of(_title.ImdbId, _title.Seasons, _season, _episode);
+        (_season, _episode) = (pick.Season, pick.Episode);
+        SeasonButton.Visibility = EpisodeButton.Visibility = Visibility.Visible;
         PaintEpisode();
-        PlayButton.IsEnabled = true;
+    }
+
+    /// <summary>
+    /// A long overview is cut at a word to <see cref="OverviewLines"/> lines and ends in "Read
+    /// more", which shows it whole.
+    /// </summary>
+    private void ShowOverview(string text)
+    {
+        OverviewText.Text = text;
+        OverviewText.UpdateLayout();
+        var more = DetailStrings.Ui.ReadMore;
+        if (OverviewText.ActualWidth <= 0 || Fits(text)) return;
+        var link = new Hyperlink(new Run(more));
+        link.Click += (_, _) => OverviewText.Text = text;
+        OverviewText.Text = OverviewCutRules.Cut(text, t => Fits(t + OverviewCutRules.Ellipsis + more)) + OverviewCutRules.Ellipsis;
+        OverviewText.Inlines.Add(link);
+    }
+
+    private bool Fits(string text)
+    {
+        var typeface = new Typeface(OverviewText.FontFamily, OverviewText.FontStyle, OverviewText.FontWeight, OverviewText.FontStretch);
+        var measured = new FormattedText(text, CultureInfo.CurrentCulture, OverviewText.FlowDirection, typeface,
+            OverviewText.FontSize, OverviewText.Foreground, VisualTreeHelper.GetDpi(OverviewText).PixelsPerDip)
+        { MaxTextWidth = OverviewText.ActualWidth };
+        // Half a line of slack keeps the rounding of the line heights from dropping a whole line.
+        return measured.Height < (OverviewLines + 0.5) * OverviewText.FontSize * OverviewText.FontFamily.LineSpacing;
+    }
+
+    /// <summary>
+    /// "More like this": <see cref="IptvSimilar.Of"/> over the arranged section, each card opening
+    /// its own page.
+    /// </summary>
+    private void ShowSimilar()
+    {
+        var section = IptvRepository.CachedFor(_account) is { } catalogue
+            ? IptvArrangeStore.Arranged(catalogue, _account, _item.Kind)
+            : IptvSection.Empty;
+        SimilarHeading.Text = AuraStrings.Ui.Similar;
+        SimilarRow.ItemsSource = IptvSimilar.Of(section, _item, _details?.Genres)
+            .Select(o => IptvCards.Card(_account, o, () => IptvCards.OpenDetail(_account, o))).ToList();
+        SimilarHeading.Visibility = SimilarScroller.Visibility =
+            SimilarRow.Items.Count > 0 ? Visibility.Visible : Visibility.Collapsed;
+    }
+
+    // A wheel turn over the row scrolls it sideways.
+    private void OnSimilarWheel(object sender, MouseWheelEventArgs e)
+    {
+        if (SimilarScroller.ScrollableWidth <= 0) return;
+        SimilarScroller.ScrollToHorizontalOffset(SimilarScroller.HorizontalOffset - e.Delta);
+        e.Handled = true;
     }
 
     private void PaintEpisode()
@@ -102,9 +169,18 @@ public partial class DetailView : UserControl
         EpisodeButton.Content = string.Format(CultureInfo.CurrentCulture, ui.PickerEpisode, episode);
     }
 
-    private void OnPlay(object sender, RoutedEventArgs e)
+    private async void OnPlay(object sender, RoutedEventArgs e)
     {
         if (_title is null) return;
+        // After a failed load the details are asked for again, and the seasons built, first.
+        if (_details is null)
+        {
+            PlayButton.IsEnabled = false;
+            _details = await IptvRepository.DetailsAsync(_account, _item);
+            PlayButton.IsEnabled = true;
+            if (!IsLoaded) return;
+            ShowDetails();
+        }
         var series = _title.Seasons.Count > 0;
         int? season = series ? _season : null;
         int? episode = series ? _episode : null;
@@ -134,14 +210,27 @@ public partial class DetailView : UserControl
         if (_title?.Seasons.FirstOrDefault(s => s.Season == _season) is not { } season) return;
         var ui = AuraStrings.Ui;
         _pickingEpisode = true;
+        // The stored episode, when it is of this season, carries the watched part and the resume.
+        var stored = DetailPick.Stored(_title.ImdbId) is { } r && r.Season == season.Season ? r : null;
         Picker.ShowEpisodes(string.Format(CultureInfo.CurrentCulture, ui.PickerSeason, season.Season),
-            season.PlayableEpisodes.Select(n => new PickerEpisodeRow(n)
+            season.PlayableEpisodes.Select(n =>
             {
-                Title = _details?.Episode(season.Season, n)?.Title is { Length: > 0 } name
-                    ? name
-                    : string.Format(CultureInfo.CurrentCulture, ui.PickerEpisode, n),
-                Selected = n == _episode,
-            }).ToList(), _episode, null);
+                var listed = _details?.Episode(season.Season, n);
+                var watched = stored?.Episode == n ? stored : null;
+                var left = watched is null ? null : EpisodePickerRules.RemainingMinutes(watched.PositionMs, watched.DurationMs);
+                return new PickerEpisodeRow(n)
+                {
+                    Title = EpisodeNames.Real(listed?.Title, n, _item.Name)
+                        ?? string.Format(CultureInfo.CurrentCulture, ui.PickerEpisode, n),
+                    Meta = Runtime(listed?.DurationSecs),
+                    StillUrl = listed?.Image is { Length: > 0 } still ? IptvCards.Image(still) : null,
+                    Progress = watched?.Fraction ?? 0,
+                    ContinueText = left is { } minutes
+                        ? ui.PickerContinue + " · " + string.Format(CultureInfo.CurrentCulture, ui.PickerMinutesLeft, minutes)
+                        : null,
+                    Selected = n == _episode,
+                };
+            }).ToList(), _episode, stored?.Episode);
         OpenPicker();
     }
 
@@ -194,6 +283,35 @@ public partial class DetailView : UserControl
 
     private static SeasonPlayable Playable(SeasonInfo season) => new(season.Season, season.PlayableEpisodes);
 
+    /// <summary>An episode's length in the runtime strings; empty while unknown.</summary>
+    private static string Runtime(int? seconds)
+    {
+        var ui = AuraStrings.Ui;
+        var minutes = (seconds ?? 0) / 60;
+        return minutes <= 0 ? ""
+            : minutes < 60 ? string.Format(CultureInfo.CurrentCulture, ui.RuntimeMinutes, minutes)
+            : string.Format(CultureInfo.CurrentCulture, ui.RuntimeHoursMinutes, minutes / 60, minutes % 60);
+    }
+
     private static BitmapImage? Bitmap(string? url) =>
         Uri.TryCreate(url, UriKind.Absolute, out var uri) ? new BitmapImage(uri) : null;
+}
+
+/// <summary>
+/// The episode a title page points at, as a rule without the page: the stored progress, which a
+/// finished episode has moved on to the next listed one, else the episode the page was pointed
+/// at, else the first.
+/// </summary>
+public static class DetailPick
+{
+    public static EpisodeRef Of(string id, IReadOnlyList<SeasonInfo> seasons, int? season, int? episode)
+    {
+        var stored = Stored(id);
+        return EpisodePickerRules.InitialPick(seasons.Select(s => new SeasonPlayable(s.Season, s.PlayableEpisodes)).ToList(),
+            stored is null && season is { } asked && episode is { } n ? new EpisodeRef(asked, n) : null,
+            stored is null ? null : new EpisodeRef(stored.Season, stored.Episode), null);
+    }
+
+    /// <summary>The stored progress of the series <paramref name="id"/>, if any.</summary>
+    public static WatchProgress? Stored(string id) => WatchStore.All.FirstOrDefault(r => r.ImdbId == id && r.IsSeries);
 }

@@ -32,6 +32,8 @@ public partial class PlayerView : UserControl, IPlayerSurface
     private readonly Action<int, int>? _onEpisodeReady;
     private readonly DispatcherTimer _recordTimer = new() { Interval = RecordEvery };
     private readonly CancellationTokenSource _cts = new();
+    /// <summary>Reports the film or episode being watched.</summary>
+    private readonly WatchHeartbeat _watchBeat;
     private MediaPlayer? _player;
     /// <summary>The position VLC last reported, in ms; written on VLC's thread.</summary>
     private long _timeMs;
@@ -55,6 +57,9 @@ public partial class PlayerView : UserControl, IPlayerSurface
         _onEpisodeReady = onEpisodeReady;
         StatusText.Text = title;
         _recordTimer.Tick += (_, _) => Record();
+        _watchBeat = new WatchHeartbeat(
+            () => _player is { } p && !_closed ? (p.IsPlaying, p.Time) : (false, -1),
+            () => new Network.WatchSubject("iptv", _iptv.Item.Id, _season, _episode, _iptv.Item.Name));
         Loaded += OnLoaded;
         Unloaded += OnUnloaded;
     }
@@ -64,6 +69,7 @@ public partial class PlayerView : UserControl, IPlayerSurface
         if (_started) return;
         _started = true;
         QuietRestart.PlayerViewsOpen++;
+        _watchBeat.Start();
         var libVlc = await VlcEngine.ReadyAsync();
         if (_closed) return;
         if (libVlc is null) { Fail(); return; }
@@ -148,6 +154,7 @@ public partial class PlayerView : UserControl, IPlayerSurface
         _closed = true;
         _cts.Cancel();
         _recordTimer.Stop();
+        _watchBeat.Stop();
         VideoWindow.SetKeepAwake(false);
         QuietRestart.PlayerViewsOpen--;
         // The position is kept before the player goes.
