@@ -177,8 +177,10 @@ public partial class MainWindow : Window
     private void TryAskReferral()
     {
         if (ReferralStore.PromptAsked) return;
-        var overlays = new ShellOverlays(SplashUp: Overlays.Children.Contains(_splash), UpdateGateUp: false,
-            MaintenanceUp: false, PinUp: _pad != null, OtherModalUp: false, PlayerUp: Nav.Current is IPlayerSurface);
+        bool splashUp = Overlays.Children.Contains(_splash), padUp = _pad != null;
+        // Anything else over the window came through Nav.Overlay (a settings card's PIN pad or sheet).
+        var overlays = new ShellOverlays(SplashUp: splashUp, UpdateGateUp: false, MaintenanceUp: false, PinUp: padUp,
+            OtherModalUp: Overlays.Children.Count > (splashUp ? 1 : 0) + (padUp ? 1 : 0), PlayerUp: Nav.Current is IPlayerSurface);
         if (overlays.AnyUp) return;
         ReferralStore.MarkPromptAsked();
         Action? close = null;
