@@ -42,7 +42,7 @@ public partial class MainWindow : Window
     {
         var start = NavMenu.ChosenStart ?? NavMenu.FirstOpening ?? NavDestination.Library;
         var channel = StartupChannelStore.Current;
-        var account = IptvStore.Accounts.FirstOrDefault(a => IptvAccountList.Id(a) == channel?.AccountId);
+        var account = StartupAccount(channel);
         bool play = StartupChannelRules.ShouldPlay(start == NavDestination.Iptv, channel, account != null,
             MenuLock.IsLocked(NavDestination.Iptv));
         // The channel's account is made active first, so the IPTV page opens on it.
@@ -107,9 +107,12 @@ public partial class MainWindow : Window
     private static string StartupChannelSummary()
     {
         var channel = StartupChannelStore.Current;
-        var account = IptvStore.Accounts.FirstOrDefault(a => IptvAccountList.Id(a) == channel?.AccountId);
-        return StartupChannelRules.Label(channel, account?.DisplayName, StartupChannelStrings.Ui.None);
+        return StartupChannelRules.Label(channel, StartupAccount(channel)?.DisplayName, StartupChannelStrings.Ui.None);
     }
+
+    /// <summary>The account the startup channel belongs to, or null when it is gone.</summary>
+    private static IptvAccount? StartupAccount(StartupChannel? channel) =>
+        IptvStore.Accounts.FirstOrDefault(a => IptvAccountList.Id(a) == channel?.AccountId);
 
     private static Button Row(string label, string hint, string icon, Func<FrameworkElement> page)
     {

@@ -1,5 +1,7 @@
 using System.Windows;
+using System.Windows.Automation;
 using System.Windows.Controls;
+using System.Windows.Data;
 using System.Windows.Media;
 using System.Windows.Media.Effects;
 
@@ -32,6 +34,19 @@ public static class AuraParts {
 		var icon = new AuraIcon { Data = path, Width = size, Height = size, StrokeWidth = stroke, VerticalAlignment = VerticalAlignment.Center };
 		icon.SetResourceReference(AuraIcon.StrokeProperty, brushKey);
 		return icon;
+	}
+
+	// An editor row's icon button: Aura.SquareIconButton for the move arrows, the borderless
+	// Aura.PlainIconButton for the lock and eye. The stroke follows the button's foreground, so the
+	// icon tracks the style's enabled, hover and pressed colours.
+	public static Button IconButton(string path, double size, double stroke, string label, bool enabled, Action onClick, bool plain) {
+		var icon = new AuraIcon { Data = path, Width = size, Height = size, StrokeWidth = stroke };
+		var button = new Button { Content = icon, IsEnabled = enabled,
+			Style = (Style)Application.Current.Resources[plain ? "Aura.PlainIconButton" : "Aura.SquareIconButton"] };
+		icon.SetBinding(AuraIcon.StrokeProperty, new Binding(nameof(Button.Foreground)) { Source = button });
+		AutomationProperties.SetName(button, label);
+		button.Click += (_, _) => onClick();
+		return button;
 	}
 
 	public static Border IconTile(string path) {

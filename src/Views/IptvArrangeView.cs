@@ -3,7 +3,6 @@ using System.Globalization;
 using System.Windows;
 using System.Windows.Automation;
 using System.Windows.Controls;
-using System.Windows.Data;
 using Renteno.Config;
 using Renteno.Helpers;
 using Renteno.Iptv;
@@ -236,14 +235,8 @@ public partial class IptvArrangeView : UserControl
 
     private Button IconButton(string key, string path, string label, bool enabled, Action onClick, bool plain = false)
     {
-        var icon = new AuraIcon { Data = path, Width = plain ? 19 : 17, Height = plain ? 19 : 17, StrokeWidth = plain ? 2 : 2.4 };
-        var button = new Button { Content = icon, IsEnabled = enabled,
-            Style = (Style)FindResource(plain ? "Aura.PlainIconButton" : "Aura.SquareIconButton") };
-        // The stroke follows the button's foreground, so the icon dims with a disabled button.
-        icon.SetBinding(AuraIcon.StrokeProperty, new Binding(nameof(Foreground)) { Source = button });
-        AutomationProperties.SetName(button, label);
+        var button = AuraParts.IconButton(path, plain ? 19 : 17, plain ? 2 : 2.4, label, enabled, onClick, plain);
         AutomationProperties.SetAutomationId(button, "Category" + key);
-        button.Click += (_, _) => onClick();
         return _buttons[key] = button;
     }
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Automation;
 using System.Windows.Controls;
-using System.Windows.Data;
 using System.Windows.Input;
 using Renteno.Config;
 using Renteno.Helpers;
@@ -186,25 +185,8 @@ public partial class LibrarySettingsView : UserControl
     private Button IconButton(string name, string path, string label, bool enabled, Action onClick,
         double size = 17, double stroke = 2.4, bool plain = false)
     {
-        AuraIcon icon = new()
-        {
-            Data = path,
-            Width = size,
-            Height = size,
-            StrokeWidth = stroke,
-        };
-        Button button = new()
-        {
-            Name = name,
-            Content = icon,
-            IsEnabled = enabled,
-            Style = (Style)FindResource(plain ? "Aura.PlainIconButton" : "Aura.SquareIconButton"),
-        };
-        // The stroke follows the button's Foreground so the icon tracks the style's enabled, hover
-        // and pressed colours.
-        icon.SetBinding(AuraIcon.StrokeProperty, new Binding("Foreground") { Source = button });
-        AutomationProperties.SetName(button, label);
-        button.Click += (_, _) => onClick();
+        Button button = AuraParts.IconButton(path, size, stroke, label, enabled, onClick, plain);
+        button.Name = name;
         // Names are unique per section and action, which is what lets focus be found again after a
         // rebuild.
         _buttons[name] = button;

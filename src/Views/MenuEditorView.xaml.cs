@@ -1,7 +1,6 @@
 using System.Windows;
 using System.Windows.Automation;
 using System.Windows.Controls;
-using System.Windows.Data;
 using System.Windows.Input;
 using Renteno.Helpers;
 using Renteno.Storage;
@@ -156,16 +155,10 @@ public partial class MenuEditorView : UserControl
     private Button IconButton(string name, string path, double size, double stroke, string label, bool enabled,
         Action onClick, bool plain = false)
     {
-        // Move arrows use Aura.SquareIconButton; the lock and eye use the borderless Aura.PlainIconButton.
-        var icon = new AuraIcon { Data = path, Width = size, Height = size, StrokeWidth = stroke };
+        var button = AuraParts.IconButton(path, size, stroke, label, enabled, onClick, plain);
         // The name doubles as the key for focus restore, so it must stay unique per row and
         // action.
-        var button = new Button { Name = name, Content = icon, IsEnabled = enabled,
-            Style = (Style)FindResource(plain ? "Aura.PlainIconButton" : "Aura.SquareIconButton") };
-        // The stroke follows the button's foreground, so the icon dims with a disabled button.
-        icon.SetBinding(AuraIcon.StrokeProperty, new Binding(nameof(Foreground)) { Source = button });
-        AutomationProperties.SetName(button, label);
-        button.Click += (_, _) => onClick();
+        button.Name = name;
         // An index assignment replaces any earlier entry with the same name, so a repeated name
         // keeps only the last button.
         _buttons[name] = button;
