@@ -32,6 +32,8 @@ public partial class DetailView : UserControl
     /// Whether the open picker lists episodes rather than seasons.
     /// </summary>
     private bool _pickingEpisode;
+    /// <summary>The stored progress as it stood at the last pick; a play that changes it moves the page.</summary>
+    private WatchProgress? _seen;
     /// <summary>How many lines of the overview show before "Read more".</summary>
     private const int OverviewLines = 4;
 
@@ -55,7 +57,7 @@ public partial class DetailView : UserControl
 
     /// <summary>
     /// The page of an IPTV entry, pointed at <paramref name="season"/>/<paramref name="episode"/>
-    /// when given and no progress is stored (<see cref="DetailPick"/>). A details request already
+    /// when given, else at the stored progress (<see cref="DetailPick"/>). A details request already
     /// under way is shared rather than made again.
     /// </summary>
     public static DetailView ForIptv(IptvAccount account, IptvItem item, int? season = null, int? episode = null,
@@ -63,7 +65,8 @@ public partial class DetailView : UserControl
         new(account, item, season, episode, details ?? IptvRepository.DetailsAsync(account, item));
 
     /// <summary>
-    /// Points the page at the episode the player is playing, so closing the player lands on it.
+    /// Points the page at the episode the player is playing, so closing the player lands on it
+    /// unless that play stored progress elsewhere.
     /// </summary>
     public void ShowPlayingEpisode(int season, int episode)
     {
@@ -74,9 +77,9 @@ public partial class DetailView : UserControl
 
     private async void OnLoaded(object sender, RoutedEventArgs e)
     {
-        // Loaded comes again each time the player above closes; the details are read once, and
-        // the pick is made again from the stored progress, which a finished episode moved on.
-        if (_title is not null) { Pick(); return; }
+        // Loaded comes again each time the player or another page above closes; the details are
+        // read once, and the page follows the stored progress only when a play changed it.
+        if (_title is not null) { Pick(back: true); return; }
         // A failed request leaves the entry's own name and picture with no seasons; the play then
         // asks for the details again.
         _details = await _detailsTask;
@@ -99,14 +102,16 @@ public partial class DetailView : UserControl
     }
 
     /// <summary>
-    /// A series points at the episode <see cref="DetailPick.Of"/> gives, with its season and
-    /// episode buttons.
+    /// A series points at the episode <see cref="DetailPick.Of"/> gives, or <see cref="DetailPick.Back"/>
+    /// when the page is shown again, with its season and episode buttons.
     /// </summary>
-    private void Pick()
+    private void Pick(bool back = false)
     {
         if (_title!.Seasons.Count == 0) return;
-        var pick = DetailPick.Of(_title.ImdbId, _title.Seasons, _season, _episode);
+        var pick = back ? DetailPick.Back(_title.ImdbId, _title.Seasons, _season, _episode, _seen)
+            : DetailPick.Of(_title.ImdbId, _title.Seasons, _season, _episode);
         (_season, _episode) = (pick.Season, pick.Episode);
+        _seen = DetailPick.Stored(_title.ImdbId);
         SeasonButton.Visibility = EpisodeButton.Visibility = Visibility.Visible;
         PaintEpisode();
     }
@@ -147,7 +152,7 @@ public partial class DetailView : UserControl
             ? IptvArrangeStore.Arranged(catalogue, _account, _item.Kind)
             : IptvSection.Empty;
         SimilarHeading.Text = AuraStrings.Ui.Similar;
-        SimilarRow.ItemsSource = IptvSimilar.Of(section, _item, _details?.Genres)
+        SimilarRow.ItemsSource = DetailPick.Similar(section, _item, _details?.Genres)
             .Select(o => IptvCards.Card(_account, o, () => IptvCards.OpenDetail(_account, o))).ToList();
         SimilarHeading.Visibility = SimilarScroller.Visibility =
             SimilarRow.Items.Count > 0 ? Visibility.Visible : Visibility.Collapsed;
@@ -172,14 +177,15 @@ public partial class DetailView : UserControl
     private async void OnPlay(object sender, RoutedEventArgs e)
     {
         if (_title is null) return;
-        // After a failed load the details are asked for again, and the seasons built, first.
+        // After a failed load the details are asked for again, and the seasons built, first; a page
+        // left meanwhile is painted but plays nothing.
         if (_details is null)
         {
             PlayButton.IsEnabled = false;
             _details = await IptvRepository.DetailsAsync(_account, _item);
             PlayButton.IsEnabled = true;
-            if (!IsLoaded) return;
             ShowDetails();
+            if (!IsLoaded) return;
         }
         var series = _title.Seasons.Count > 0;
         int? season = series ? _season : null;
@@ -298,19 +304,32 @@ public partial class DetailView : UserControl
 }
 
 /// <summary>
-/// The episode a title page points at, as a rule without the page: the stored progress, which a
-/// finished episode has moved on to the next listed one, else the episode the page was pointed
-/// at, else the first.
+/// A title page's rules without the page: the episode it points at and its "More like this".
 /// </summary>
 public static class DetailPick
 {
+    /// <summary>On first open: the episode asked for, else the stored progress, else the first.</summary>
     public static EpisodeRef Of(string id, IReadOnlyList<SeasonInfo> seasons, int? season, int? episode)
     {
         var stored = Stored(id);
         return EpisodePickerRules.InitialPick(seasons.Select(s => new SeasonPlayable(s.Season, s.PlayableEpisodes)).ToList(),
-            stored is null && season is { } asked && episode is { } n ? new EpisodeRef(asked, n) : null,
+            season is { } asked && episode is { } n ? new EpisodeRef(asked, n) : null,
             stored is null ? null : new EpisodeRef(stored.Season, stored.Episode), null);
     }
+
+    /// <summary>
+    /// Back on the page: the stored progress when a play wrote it since <paramref name="seen"/> was
+    /// read (a finished episode has moved it on to the next listed one), else the episode shown.
+    /// </summary>
+    public static EpisodeRef Back(string id, IReadOnlyList<SeasonInfo> seasons, int? season, int? episode, WatchProgress? seen) =>
+        Stored(id) is { } now && now.UpdatedAt != seen?.UpdatedAt ? Of(id, seasons, null, null) : Of(id, seasons, season, episode);
+
+    /// <summary>
+    /// <see cref="IptvSimilar.Of"/> for the title as it stands in the arranged section, so one
+    /// opened from the All or Favourites row, restamped to that row, keeps its own category.
+    /// </summary>
+    public static List<IptvItem> Similar(IptvSection section, IptvItem item, IEnumerable<string>? genres) =>
+        IptvSimilar.Of(section, section.Items.FirstOrDefault(o => o.Id == item.Id) ?? item, genres);
 
     /// <summary>The stored progress of the series <paramref name="id"/>, if any.</summary>
     public static WatchProgress? Stored(string id) => WatchStore.All.FirstOrDefault(r => r.ImdbId == id && r.IsSeries);

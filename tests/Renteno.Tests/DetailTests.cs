@@ -18,9 +18,22 @@ public class DetailTests
         // Season 1 lists no episode 3, so the next after 2 is 4.
         List<SeasonInfo> seasons = [new() { Season = 1, Episodes = 4, EpisodeNumbers = [1, 2, 4] }];
         WatchRecorder.Record("iptv-detail-1", "tv", 1, 2, 58_000, 60_000, seasons);
-        // The page was pointed at the episode the player played.
-        Assert.Equal(new(1, 4), DetailPick.Of("iptv-detail-1", seasons, 1, 2));
+        // The page was pointed at the episode the player played, with nothing stored before.
+        Assert.Equal(new(1, 4), DetailPick.Back("iptv-detail-1", seasons, 1, 2, null));
         WatchStore.Remove("iptv-detail-1");
+    }
+
+    [Fact]
+    public void AnEpisodePickedOnThePageStaysAfterAPlayThatStoredNothing()
+    {
+        List<SeasonInfo> seasons = [new() { Season = 1, Episodes = 3 }, new() { Season = 2, Episodes = 3 }];
+        WatchRecorder.Record("iptv-detail-2", "tv", 2, 2, 25 * 60_000, 50 * 60_000, seasons);
+        Assert.Equal(new(2, 2), DetailPick.Of("iptv-detail-2", seasons, null, null));
+        var seen = DetailPick.Stored("iptv-detail-2");
+        // S1E2 picked and played for five seconds, too short to be stored.
+        WatchRecorder.Record("iptv-detail-2", "tv", 1, 2, 5_000, 50 * 60_000, seasons);
+        Assert.Equal(new(1, 2), DetailPick.Back("iptv-detail-2", seasons, 1, 2, seen));
+        WatchStore.Remove("iptv-detail-2");
     }
 
     [Fact]
@@ -44,5 +57,14 @@ public class DetailTests
         var section = new IptvSection([], [Film("x", "a", "Drama"), Film("a1", "a", "Comedy"), Film("a2", "a", "drama/War"),
             Film("b1", "b", "Drama"), Film("b2", "b", "Comedy")]);
         Assert.Equal(["a2", "a1", "b1"], IptvSimilar.Of(section, section.Items[0]).Select(i => i.Id));
+    }
+
+    [Fact]
+    public void MoreLikeThisIsTheSameForATitleOpenedFromTheAllRow()
+    {
+        IptvItem Film(string id, string category) => new(IptvKind.Movie, id, id, "", category);
+        var section = new IptvSection([new("a", "A"), new("b", "B")], [Film("x", "a"), Film("a1", "a"), Film("b1", "b")]);
+        var fromAll = section.WithAll("All").ItemsOf(IptvSection.AllId).First(i => i.Id == "x");
+        Assert.Equal(["a1"], DetailPick.Similar(section, fromAll, null).Select(i => i.Id));
     }
 }
