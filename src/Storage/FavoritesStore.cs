@@ -6,10 +6,14 @@ using Renteno.Network;
 
 namespace Renteno.Storage;
 
-/// <summary>One starred title and the kind it was starred as: "anime", "short" or null for the rest.</summary>
+/// <summary>
+/// One starred title and the kind it was starred as: "anime", "short" or null for the rest. A
+/// catalogue title keeps its card's item, so the Library can draw it after a restart.
+/// </summary>
 public sealed record FavoriteEntry(
     [property: JsonPropertyName("id")] string Id,
-    [property: JsonPropertyName("kind")] string? Kind);
+    [property: JsonPropertyName("kind")] string? Kind,
+    [property: JsonPropertyName("item")] ContentItem? Item = null);
 
 /// <summary>
 /// The starred titles, kept the way the favourite people are: a plain settings file in the data
@@ -46,7 +50,8 @@ public static class FavoritesStore
         // The title's type is known now, so the Library can file it without a fetch this session.
         if (starred) ContentCache.Remember([item]);
         Commit(starred
-            ? [new FavoriteEntry(item.ImdbId, item.IsAnime ? "anime" : item.IsShort ? "short" : null), .. All]
+            ? [new FavoriteEntry(item.ImdbId, item.IsAnime ? "anime" : item.IsShort ? "short" : null,
+                Iptv.IptvIds.IsIptvId(item.ImdbId) ? null : item), .. All]
             : [.. All.Where(e => e.Id != item.ImdbId)]);
         Changed?.Invoke(item.ImdbId, starred);
         return starred;
@@ -96,9 +101,12 @@ public static class FavoritesStore
         try
         {
             string file = Path.Combine(AppConfig.DataDir, FileName);
-            return File.Exists(file)
+            List<FavoriteEntry> read = File.Exists(file)
                 ? [.. (JsonSerializer.Deserialize<List<FavoriteEntry>>(File.ReadAllText(file)) ?? []).OfType<FavoriteEntry>()]
                 : [];
+            // The kept items tell the Library, the menu lock and the order what each title is.
+            ContentCache.Remember(read.Select(e => e.Item).OfType<ContentItem>());
+            return read;
         }
         catch (Exception ex) when (ex is IOException or UnauthorizedAccessException or JsonException)
         {

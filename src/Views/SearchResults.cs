@@ -18,4 +18,14 @@ public static class SearchResults
         SearchQuery.Of(text) is not { } query ? null
         : IptvRepository.CachedFor(account) is not { } catalogue ? []
         : IptvSearch.Match(catalogue, query).Where(i => !MenuLock.Hides(IptvIds.Of(account, i))).ToList();
+
+    /// <summary>
+    /// Loads the account's catalogue when none is cached, the disk copy first and else the network
+    /// (<see cref="IptvRepository.LoadImplicitAsync"/>); a failed load leaves <see cref="For"/> finding nothing.
+    /// </summary>
+    public static async Task Load(IptvAccount account)
+    {
+        try { await IptvRepository.LoadImplicitAsync(account); }
+        catch (IptvException) { }
+    }
 }

@@ -4,20 +4,23 @@ using System.Windows.Controls;
 using Renteno.Config;
 using Renteno.Helpers;
 using Renteno.Iptv;
+using Renteno.Network;
 using Renteno.Storage;
 using Renteno.ViewModels;
 
 namespace Renteno.Views;
 
 /// <summary>
-/// The Search page: a box that searches the active IPTV account's cached catalogue as the user
-/// types, its results drawn as IPTV cards that open the title's page.
+/// The Search page: a box that searches the active IPTV account's catalogue as the user types, its
+/// results drawn as IPTV cards that open the title's page.
 /// </summary>
 public class SearchView : UserControl
 {
     private readonly TextBox _box = new();
     private readonly TextBlock _empty = new() { Text = Localized.Ui.IptvEmpty, Margin = new(0, 16, 0, 0) };
     private readonly WrapPanel _cards = new() { Margin = new(0, 16, 0, 0) };
+    /// <summary>The catalogue load this visit started, when nothing was cached; one a visit.</summary>
+    private Task? _load;
 
     public SearchView()
     {
@@ -32,14 +35,19 @@ public class SearchView : UserControl
         page.Children.Add(_cards);
         Content = new ScrollViewer { Content = page, VerticalScrollBarVisibility = ScrollBarVisibility.Auto };
         // Drawn again on every Loaded, because stars, progress and locks changed while away are not heard.
-        Loaded += (_, _) => { FavoritesStore.Changed += OnFavoriteChanged; Search(); };
+        Loaded += (_, _) => { FavoritesStore.Changed += OnFavoriteChanged; _load = null; Search(); };
         Unloaded += (_, _) => FavoritesStore.Changed -= OnFavoriteChanged;
     }
 
-    /// <summary>Draws the results for the box's text; with no IPTV account, or no result, says so.</summary>
+    /// <summary>
+    /// Draws the results for the box's text; with no IPTV account, or no result, says so. With no
+    /// catalogue cached it starts the load and draws again, for the text then in the box, once it lands.
+    /// </summary>
     private void Search()
     {
         IptvAccount? account = IptvStore.Account;
+        if (account is not null && _load is null && IptvRepository.CachedFor(account) is null)
+            _load = SearchResults.Load(account).ContinueWith(_ => Search(), TaskScheduler.FromCurrentSynchronizationContext());
         List<IptvItem>? found = account is null ? [] : SearchResults.For(account, _box.Text);
         _cards.Children.Clear();
         foreach (IptvItem item in found ?? [])

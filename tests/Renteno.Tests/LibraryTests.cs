@@ -1,6 +1,9 @@
+using System.Collections;
+using System.Reflection;
 using Renteno.Helpers;
 using Renteno.Iptv;
 using Renteno.Models;
+using Renteno.Network;
 using Renteno.Storage;
 using Renteno.ViewModels;
 using Xunit;
@@ -38,6 +41,22 @@ public class LibraryTests
             FavoritesStore.Toggle(series);
             IptvStore.RemoveAccount(account);
         }
+    }
+
+    [Fact]
+    public void AStarredCatalogueTitleIsReadBackFromTheFavouritesFile()
+    {
+        var film = new ContentItem { ImdbId = "tt7000002", Title = "Dune", Type = "movie", PosterUrl = "http://127.0.0.1/dune.jpg" };
+        FavoritesStore.Toggle(film);
+        try
+        {
+            // A restart: the store reads its file again, and nothing of this session is cached.
+            typeof(FavoritesStore).GetField("_all", BindingFlags.NonPublic | BindingFlags.Static)!.SetValue(null, null);
+            ((IDictionary)typeof(ContentCache).GetField("Items", BindingFlags.NonPublic | BindingFlags.Static)!.GetValue(null)!).Clear();
+            var card = Assert.Single(LibraryRows.Build(), r => r.Section == LibrarySection.FavMovies).Cards.Single();
+            Assert.Equal(("Dune", film.PosterUrl), (card.Item.Title, card.Item.PosterUrl));
+        }
+        finally { FavoritesStore.Toggle(film); }
     }
 
     static List<(LibrarySection, string)> Rows() =>

@@ -8,7 +8,7 @@ namespace Renteno.Tests;
 
 /// <summary>
 /// The Search page's selection (SearchResults), over a catalogue the IPTV page has loaded for the
-/// active account.
+/// active account, or that the page loads from the disk copy after a restart.
 /// </summary>
 public class SearchTests
 {
@@ -22,8 +22,8 @@ public class SearchTests
             #EXTINF:-1 group-title="Late",King of the Night
             http://127.0.0.1/movie/2.mkv
             """);
-        await IptvRepository.LoadAsync(account, reload: true);
         Assert.True(IptvStore.AddAccount(account));
+        await IptvRepository.LoadAsync(account, reload: true);
         try
         {
             Assert.Equal(["The Lion King"], SearchResults.For(account, " king LION ")!.Select(i => i.Name));
@@ -32,6 +32,12 @@ public class SearchTests
             Assert.Equal(2, SearchResults.For(account, "king")!.Count);
             IptvArrangeStore.Update(account, IptvKind.Movie, t => { t.Hidden.Add("Late"); return t; });
             Assert.Equal(["The Lion King"], SearchResults.For(account, "king")!.Select(i => i.Name));
+
+            // A restart: only the disk copy is left, which the page loads before it searches.
+            IptvRepository.Forget();
+            Assert.Empty(SearchResults.For(account, "king lion")!);
+            await SearchResults.Load(account);
+            Assert.Equal(["The Lion King"], SearchResults.For(account, "king lion")!.Select(i => i.Name));
         }
         finally { IptvStore.RemoveAccount(account); }
     }
