@@ -63,6 +63,8 @@ public static class AuraGeometry {
 		char cmd = 'M';
 		Point cur = default, start = default;
 		Point? lastCtrl = null;
+		// Whether lastCtrl came from a quadratic curve: S reflects only a cubic's, T only a quadratic's.
+		bool lastQuad = false;
 		bool open = false;
 
 		// A non-numeric token in an argument position is skipped by the loop's else branch rather
@@ -109,7 +111,7 @@ public static class AuraGeometry {
 					if (rel) { c1.Offset(cur.X, cur.Y); c2.Offset(cur.X, cur.Y); p.Offset(cur.X, cur.Y); }
 					if (!open) { ctx.BeginFigure(cur, true, false); open = true; }
 					ctx.BezierTo(c1, c2, p, true, true);
-					cur = p; lastCtrl = c2;
+					cur = p; lastCtrl = c2; lastQuad = false;
 					break;
 				}
 				case 'S': {
@@ -118,10 +120,10 @@ public static class AuraGeometry {
 					// The reflected control point mirrors the previous one through the current
 					// point. With cur (10,10) and last (6,8) it is (14,12). With none it is the
 					// current point.
-					Point c1 = lastCtrl is { } lc ? new Point(2 * cur.X - lc.X, 2 * cur.Y - lc.Y) : cur;
+					Point c1 = lastCtrl is { } lc && !lastQuad ? new Point(2 * cur.X - lc.X, 2 * cur.Y - lc.Y) : cur;
 					if (!open) { ctx.BeginFigure(cur, true, false); open = true; }
 					ctx.BezierTo(c1, c2, p, true, true);
-					cur = p; lastCtrl = c2;
+					cur = p; lastCtrl = c2; lastQuad = false;
 					break;
 				}
 				case 'Q': {
@@ -129,15 +131,15 @@ public static class AuraGeometry {
 					if (rel) { c1.Offset(cur.X, cur.Y); p.Offset(cur.X, cur.Y); }
 					if (!open) { ctx.BeginFigure(cur, true, false); open = true; }
 					ctx.QuadraticBezierTo(c1, p, true, true);
-					cur = p; lastCtrl = c1;
+					cur = p; lastCtrl = c1; lastQuad = true;
 					break;
 				}
 				case 'T': {
 					Point p = Pt(); if (rel) p.Offset(cur.X, cur.Y);
-					Point c1 = lastCtrl is { } lc ? new Point(2 * cur.X - lc.X, 2 * cur.Y - lc.Y) : cur;
+					Point c1 = lastCtrl is { } lc && lastQuad ? new Point(2 * cur.X - lc.X, 2 * cur.Y - lc.Y) : cur;
 					if (!open) { ctx.BeginFigure(cur, true, false); open = true; }
 					ctx.QuadraticBezierTo(c1, p, true, true);
-					cur = p; lastCtrl = c1;
+					cur = p; lastCtrl = c1; lastQuad = true;
 					break;
 				}
 				case 'A': {

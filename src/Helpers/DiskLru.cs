@@ -62,8 +62,8 @@ public sealed class DiskLru
                 if (_index!.TryGetValue(name, out var e)) _index[name] = (e.Size, now);
             }
             // Persists the recency to disk so a later index rebuild orders this entry as recently
-            // used.
-            File.SetLastWriteTimeUtc(path, now);   // the next index build reads this
+            // used. An entry evicted since the read only loses that stamp; the bytes read stay a hit.
+            try { File.SetLastWriteTimeUtc(path, now); } catch (IOException) { }   // the next index build reads this
             return bytes;
         }
         catch (Exception) { return null; }

@@ -45,11 +45,10 @@ public sealed class OneLineChips : Panel
         }
 
         // Off-screen chips stop taking focus, a visually hidden button that still accepts
-        // Tab is a trap.
-        if (DropFromEnd)
-            for (var i = 0; i < n; i++)
-                if (InternalChildren[i] is UIElement c)
-                    KeyboardNavigation.SetIsTabStop(c, i >= _first && i < _end);
+        // Tab is a trap. Both trimming modes hide chips, so both set it.
+        for (var i = 0; i < n; i++)
+            if (InternalChildren[i] is UIElement c)
+                KeyboardNavigation.SetIsTabStop(c, i >= _first && i < _end);
 
         var height = 0d;
         for (var i = _first; i < _end; i++)

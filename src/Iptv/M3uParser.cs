@@ -115,8 +115,9 @@ public static class M3uFile
 			}
 			else if (!line.StartsWith('#'))
 			{
-				// a bare URL with no inf is named after its last path segment
-				var entry = pending ?? new Pending(line[(line.LastIndexOf('/') + 1)..], null, "", lineNo);
+				// a bare URL with no inf is named after its last path segment, pipe headers left out
+				var bare = line.Split('|')[0];
+				var entry = pending ?? new Pending(bare[(bare.LastIndexOf('/') + 1)..], null, "", lineNo);
 				pending = null;
 				if (report is not null)
 				{

@@ -121,14 +121,17 @@ public sealed record CategoryFacets(int Total, IReadOnlyList<FacetGenre> Genres)
                 // A genre entry without an integer tmdbId is skipped; every other field falls back
                 // to a default.
                 if (g.ValueKind != JsonValueKind.Object ||
-                    !g.TryGetProperty("tmdbId", out var id) || !id.TryGetInt32(out int tmdbId)) continue;
+                    !g.TryGetProperty("tmdbId", out var id) || id.ValueKind != JsonValueKind.Number ||
+                    !id.TryGetInt32(out int tmdbId)) continue;
                 string name = g.TryGetProperty("name", out var n) && n.ValueKind == JsonValueKind.String
                     ? n.GetString() ?? "" : "";
-                int count = g.TryGetProperty("count", out var c) && c.TryGetInt32(out int i) ? i : 0;
+                int count = g.TryGetProperty("count", out var c) && c.ValueKind == JsonValueKind.Number &&
+                    c.TryGetInt32(out int i) ? i : 0;
                 list.Add(new FacetGenre(tmdbId, name, count));
             }
             // A missing or non-integer total reads as 0 rather than failing the parse.
-            int total = root.TryGetProperty("total", out var t) && t.TryGetInt32(out int v) ? v : 0;
+            int total = root.TryGetProperty("total", out var t) && t.ValueKind == JsonValueKind.Number &&
+                t.TryGetInt32(out int v) ? v : 0;
             return new CategoryFacets(total, list);
         }
         catch (JsonException) { return null; }

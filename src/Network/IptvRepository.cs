@@ -360,13 +360,21 @@ public static class IptvRepository
 	static async Task<string> GetTextAsync(string url, CancellationToken ct = default)
 	{
 		using var resp = await GetAsync(url, ct);
-		// An HTML body in place of the expected text is reported as Network rather than Rejected,
-		// and is checked before the status code.
-		if (IptvHttp.IsHtml(resp.Content.Headers.ContentType?.MediaType) && IptvHttp.BodyIsHtml(await resp.Content.ReadAsStringAsync(ct)))
+		try
+		{
+			// An HTML body in place of the expected text is reported as Network rather than Rejected,
+			// and is checked before the status code.
+			if (IptvHttp.IsHtml(resp.Content.Headers.ContentType?.MediaType) && IptvHttp.BodyIsHtml(await resp.Content.ReadAsStringAsync(ct)))
+				throw new IptvException(IptvFailure.Network);
+			if (!resp.IsSuccessStatusCode)
+				throw new IptvException(IptvFailure.Rejected);
+			return await resp.Content.ReadAsStringAsync(ct);
+		}
+		catch (Exception ex) when (ex is HttpRequestException or OperationCanceledException or IOException)
+		{
+			// The connection dropped or the load timed out after the headers, while the body was read.
 			throw new IptvException(IptvFailure.Network);
-		if (!resp.IsSuccessStatusCode)
-			throw new IptvException(IptvFailure.Rejected);
-		return await resp.Content.ReadAsStringAsync(ct);
+		}
 	}
 
 	static async Task<IptvCatalogue> LoadXtreamAsync(XtreamAccount a, CancellationToken ct)
@@ -396,14 +404,18 @@ public static class IptvRepository
 		// list rejects the whole catalogue.
 		if (!resp.IsSuccessStatusCode)
 			return [];
-		var json = await resp.Content.ReadAsStringAsync(ct);
 		try
 		{
-			return IptvJson.ParseCategories(json);
+			return IptvJson.ParseCategories(await resp.Content.ReadAsStringAsync(ct));
 		}
 		catch (JsonException)
 		{
 			return [];
+		}
+		catch (Exception ex) when (ex is HttpRequestException or OperationCanceledException or IOException)
+		{
+			// The connection dropped or the load timed out after the headers, while the body was read.
+			throw new IptvException(IptvFailure.Network);
 		}
 	}
 
@@ -412,8 +424,16 @@ public static class IptvRepository
 		using var resp = await GetAsync(Api(a, action), ct);
 		if (!resp.IsSuccessStatusCode)
 			throw new IptvException(IptvFailure.Rejected);
-		await using var body = await resp.Content.ReadAsStreamAsync(ct);
-		return IptvJson.ParseStreams(body, kind, a.Server, a.Username, a.Password);
+		try
+		{
+			await using var body = await resp.Content.ReadAsStreamAsync(ct);
+			return IptvJson.ParseStreams(body, kind, a.Server, a.Username, a.Password);
+		}
+		catch (Exception ex) when (ex is HttpRequestException or OperationCanceledException or IOException)
+		{
+			// The connection dropped or the load timed out after the headers, while the body was read.
+			throw new IptvException(IptvFailure.Network);
+		}
 	}
 
 	static async Task<IptvCatalogue> LoadM3uAsync(string url, CancellationToken ct)
@@ -453,6 +473,11 @@ public static class IptvRepository
 			if (IptvHttp.BodyIsHtml(buf.AsSpan(0, n)))
 				throw new IptvException(IptvFailure.Network);
 			return M3uFile.Parse(buf.AsSpan(0, n)).Catalogue;
+		}
+		catch (Exception ex) when (ex is HttpRequestException or OperationCanceledException or IOException)
+		{
+			// The connection dropped or the load timed out after the headers, while the body was read.
+			throw new IptvException(IptvFailure.Network);
 		}
 		finally
 		{

@@ -48,7 +48,8 @@ public static class SubsourceClient
                 // A result with no download URL can't be fetched, so it is skipped.
                 if (string.IsNullOrEmpty(downloadUrl)) continue;
                 // A missing or non-integer downloads count becomes 0 rather than dropping the row.
-                var downloads = x.TryGetProperty("downloads", out var d) && d.TryGetInt32(out var n) ? n : 0;
+                var downloads = x.TryGetProperty("downloads", out var d) && d.ValueKind == JsonValueKind.Number &&
+                    d.TryGetInt32(out var n) ? n : 0;
                 results.Add(new OpenSubtitleResult(
                     Str(x, "id"), Str(x, "language"), Str(x, "name"),
                     downloadUrl, "", downloads, 0,

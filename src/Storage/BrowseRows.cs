@@ -143,7 +143,7 @@ public static class BrowseRowRules
     /// </summary>
     public static string KeyOf(int tmdbId, string category, string name) => tmdbId > 0
         ? $"g{tmdbId}"
-        : string.IsNullOrEmpty(category) ? $"n:{name.Replace(',', ' ')}" : $"c:{category}";
+        : string.IsNullOrEmpty(category) ? $"n:{name.Replace(',', ' ')}" : $"c:{category.Replace(',', ' ')}";
 
     /// <summary>
     /// The stored order applied to a fresh default list: the saved sequence first with anything

@@ -129,11 +129,11 @@ public static class MenuLock
         if (!AnyLocked)
             return false;
 
-        // Music is not classified here, so a ContentItem that is music falls through to Catalogue
-        // and answers to Movies and Series.
+        // Music has no flag of its own, so a music item is known by its id, as Classify does.
         LockedContent content = item.IsAnime ? LockedContent.Anime
             : item.IsShort ? LockedContent.Short
             : IptvIds.IsIptvId(item.ImdbId) ? LockedContent.Iptv
+            : Music.MusicRules.IsMusicId(item.ImdbId) ? LockedContent.Music
             : LockedContent.Catalogue;
         return MenuLockRules.Hides(MenuLockRules.Owners(content, item.IsSeries), IsLocked);
     }

@@ -146,7 +146,8 @@ public partial class CategoryView : UserControl
                 added++;
             }
         }
-        _loaded += added;
+        // The server's position moves by the whole batch, kept or dropped as a duplicate.
+        _loaded += page.Count;
         // A page that adds nothing or comes up short is the end — stop asking for more.
         if (added == 0 || page.Count < PageSize) _atEnd = true;
     }
@@ -168,8 +169,7 @@ public partial class CategoryView : UserControl
         _loadingMore = true;
         try
         {
-            // The offset is the count of distinct cards kept, so cards dropped as duplicates do
-            // not move it forward.
+            // The offset is the count of items the server has sent, duplicates dropped included.
             var page = await FetchPageAsync(_loaded);
             // A failed later batch just ends paging, with no retry panel. The cards already shown
             // stay put.

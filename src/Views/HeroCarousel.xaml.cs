@@ -86,8 +86,9 @@ public partial class HeroCarousel : UserControl
 
     private void OnThemeChanged() => Show(_index, false);
 
-    // A swapped dataset can come back at a different size; opening on an index the new one doesn't have would draw nothing at all.
-    private void OnRewound() { Show(0, false); Restart(); }
+    // A swapped dataset can come back at a different size and with other entries, so the model is
+    // attached again: handlers on the new entries, dots rebuilt, the first slide shown.
+    private void OnRewound() => Attach(_vm);
 
     private void OnHostStateChanged(object? sender, EventArgs e) => Restart();
 

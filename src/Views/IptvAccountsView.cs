@@ -42,7 +42,8 @@ namespace Renteno.Views
             // The view subscribes only while loaded, and Unloaded undoes this. Otherwise the
             // store's event would keep redrawing a detached view, and a pending disarm tick could
             // fire after the view is gone.
-            Loaded += (_, _) => { IptvStore.Changed += OnStoreChanged; Build(); };
+            // A row still armed when the view comes back gets its disarm timer again.
+            Loaded += (_, _) => { IptvStore.Changed += OnStoreChanged; if (_armedId != null) _disarm.Start(); Build(); };
             Unloaded += (_, _) => { IptvStore.Changed -= OnStoreChanged; _disarm.Stop(); };
         }
 
@@ -62,11 +63,14 @@ namespace Renteno.Views
         Button? Find(string name) => AccountRows.Children
             .OfType<Grid>().SelectMany(g => g.Children.OfType<FrameworkElement>())
             .SelectMany(e => e is Panel p ? p.Children.OfType<FrameworkElement>() : new FrameworkElement[] { e })
+            .Concat(AccountRows.Children.OfType<Button>())
             .OfType<Button>().FirstOrDefault(b => b.Name == name);
 
         /// <summary>Draws every account as a row, the active one marked, then the add row.</summary>
         void Build()
         {
+            // An open editor's typed text is kept as its draft, so the redraw puts it back.
+            if (_renameBox != null) _renameDraft = _renameBox.Text;
             AccountRows.Children.Clear();
             var accounts = IptvStore.Accounts;
             var activeId = IptvStore.List.ActiveId;
@@ -276,6 +280,7 @@ namespace Renteno.Views
             // Starting a rename discards any draft and error left from another account's editor,
             // so only one editor exists at a time.
             _renamingId = id;
+            _renameBox = null;
             _renameDraft = null;
             _renameError = null;
             Build();

@@ -127,16 +127,16 @@ public static class IptvFileReport
         }
 
         var rows = new StackPanel();
-        // The line column's width is App.xaml's Size.IptvReportLine; GridLength refuses the NaN a
-        // missing key would give.
-        var lineWidth = scope.TryFindResource("Size.IptvReportLine") is double width ? width : double.NaN;
+        // The line column's width is App.xaml's Size.IptvReportLine; a missing key gives an auto
+        // width, as GridLength refuses NaN.
+        var lineWidth = scope.TryFindResource("Size.IptvReportLine") is double width ? new GridLength(width) : GridLength.Auto;
         // Only the first MaxRows problems get rows; with 620 problems, 500 rows are built and the
         // tail line reports 120 more.
         foreach (var row in report.Problems.Take(MaxRows))
         {
             var grid = new System.Windows.Controls.Grid();
             grid.SetResourceReference(FrameworkElement.MarginProperty, "IptvReport.RowGap");
-            grid.ColumnDefinitions.Add(new() { Width = new GridLength(lineWidth) });
+            grid.ColumnDefinitions.Add(new() { Width = lineWidth });
             grid.ColumnDefinitions.Add(new() { Width = new GridLength(1, GridUnitType.Star) });
             grid.ColumnDefinitions.Add(new() { Width = GridLength.Auto });
             grid.Children.Add(Cell($"{IptvFileStrings.Format(ui.Line, row.Line)}", 0, "Aura.Ink3"));

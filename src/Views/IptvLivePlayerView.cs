@@ -56,7 +56,8 @@ public partial class IptvLivePlayerView : UserControl, IPlayerSurface, ILockSurf
     private int _attempts;
     private bool _gaveUp;
     private bool _failed;
-    private bool _staticHooked;
+    // The window's source the colour hook went on; kept, as a detached view finds no source to take it off.
+    private HwndSource? _staticHooked;
     private const int ZapSettleMs = 350;
     private const int ReloadAttempts = 3;
     private const int ReloadDelayMs  = 2500;
@@ -213,11 +214,11 @@ public partial class IptvLivePlayerView : UserControl, IPlayerSurface, ILockSurf
     {
         if (_disposed) return;
 
-        if (!_staticHooked &&
+        if (_staticHooked is null &&
             PresentationSource.FromVisual(this) is HwndSource source)
         {
             source.AddHook(StaticColourHook);
-            _staticHooked = true;
+            _staticHooked = source;
         }
         // Here rather than in the constructor: the window is not there yet.
         _keyHooks.AttachWindow(Window.GetWindow(this));
@@ -1155,11 +1156,10 @@ public partial class IptvLivePlayerView : UserControl, IPlayerSurface, ILockSurf
         _keyHooks.Detach();
         _watchBeat.Stop();
 
-        if (_staticHooked
-         && PresentationSource.FromVisual(this) is HwndSource hwnd)
+        if (_staticHooked is { } hwnd)
         {
             hwnd.RemoveHook(StaticColourHook);
-            _staticHooked = false;
+            _staticHooked = null;
         }
 
         VideoWindow.SetKeepAwake(false);

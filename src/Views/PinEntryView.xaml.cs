@@ -212,6 +212,7 @@ public partial class PinEntryView : UserControl
                     {
                         PinPurpose.SetAndLock => _target is { } dest && MenuLock.SetPinAndLock(pin, dest),
                         PinPurpose.SetPin => MenuLock.SetPin(pin),
+                        PinPurpose.RemoveNoVerify => MenuLock.RemoveGranted(),
                         _ => MenuLock.ChangePin(pin),
                     };
                     if (ok) Finish(true);

@@ -62,6 +62,17 @@ public class CatalogueTests : IAsyncLifetime
     }
 
     [Fact]
+    public void AFacetsBodyWithNonNumberFieldsSkipsOrZeroesThem()
+    {
+        var facets = Renteno.Models.CategoryFacets.Parse("""
+            {"total":"many","genres":[{"tmdbId":"28","name":"Action","count":4},
+              {"tmdbId":null,"name":"Yerli"},{"tmdbId":18,"name":"Drama","count":null}]}
+            """)!;
+        Assert.Equal(0, facets.Total);
+        Assert.Equal(new Renteno.Models.FacetGenre(18, "Drama", 0), Assert.Single(facets.Genres));
+    }
+
+    [Fact]
     public async Task AFailedCallGivesNull()
     {
         await _api.DisposeAsync();

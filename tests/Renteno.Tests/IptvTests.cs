@@ -1,3 +1,5 @@
+using System.Net;
+using System.Net.Sockets;
 using System.Reflection;
 using Renteno.Iptv;
 using Renteno.Network;
@@ -109,6 +111,19 @@ public sealed class IptvTests : IAsyncLifetime
         Assert.Equal(IptvFailure.Auth, await FailureOf(IptvAccount.XtreamFromInput(_provider.BaseUrl, "anna", "wrong")));
         Assert.Equal(IptvFailure.Expired, await FailureOf(IptvAccount.XtreamFromInput(_provider.BaseUrl, "old", "pass")));
         Assert.Equal(IptvFailure.Network, await FailureOf(IptvAccount.M3uFromInput(_provider.BaseUrl + "/portal.html")));
+
+        // A playlist whose connection drops after the headers, partway through the body.
+        using var cut = new TcpListener(IPAddress.Loopback, 0);
+        cut.Start();
+        var serve = Task.Run(async () =>
+        {
+            using var client = await cut.AcceptTcpClientAsync();
+            var stream = client.GetStream();
+            await stream.ReadAtLeastAsync(new byte[4096], 1);
+            await stream.WriteAsync("HTTP/1.1 200 OK\r\nContent-Length: 100000\r\n\r\n#EXTM3U\n"u8.ToArray());
+        });
+        Assert.Equal(IptvFailure.Network, await FailureOf(IptvAccount.M3uFromInput($"http://127.0.0.1:{((IPEndPoint)cut.LocalEndpoint).Port}/cut.m3u")));
+        await serve;
         // A blank field builds no account, which the form shows as "fill every field".
         Assert.Null(IptvAccount.XtreamFromInput(_provider.BaseUrl, "anna", ""));
     }

@@ -19,6 +19,9 @@ public class StoreLockTests
     {
         NoLock();
         Assert.True(MenuLock.SetPin("1234"));
+        // A music item on the ribbon answers to the Music lock, as its id does, not to Movies.
+        Assert.True(MenuLock.LockItem(NavDestination.Music));
+        Assert.True(MenuLock.Hides(new Renteno.Models.ContentItem { ImdbId = "muAbCdEfGhIjK" }));
         Assert.True(MenuLock.LockItem(NavDestination.Movies));
         Assert.True(MenuLock.IsLocked(NavDestination.Movies));
         Assert.False(MenuLock.IsLocked(NavDestination.Series));
